@@ -1,7 +1,6 @@
 using TMPro;
 using UnityEngine;
 using System.Text;
-using UnityEngine.UI;
 
 public class AchievementEntry : MonoBehaviour
 {

@@ -247,8 +247,8 @@ public abstract class CityEntity : MonoBehaviour {
 			for(int i = 0; i < conditionCount; ++i) {
 				condition = state.missionConditions[i];
 				if(condition.isOrNot == IsOrNot.Is) {
-					if(condition.state == CityEntityState.MissionState.Any) {
-						// With Is, the Any state means the mission has not started: it is neither
+					if(condition.state == CityEntityState.MissionState.Unassigned) {
+						// With Is, the Unassigned state means the mission has not started: it is neither
 						// active nor completed. With IsNot, it means active or completed.
 						if(player.HasMissionCompleted(condition.missionUID) || player.HasActiveMission(condition.missionUID))
 							return false;
@@ -258,7 +258,7 @@ public abstract class CityEntity : MonoBehaviour {
 						return false;
 					} 
 				} else {
-					if(condition.state == CityEntityState.MissionState.Any && 
+					if(condition.state == CityEntityState.MissionState.Unassigned && 
 						!player.HasMissionCompleted(condition.missionUID) && 
 						!player.HasActiveMission(condition.missionUID)
 					) {
@@ -302,8 +302,8 @@ public abstract class CityEntity : MonoBehaviour {
 
 		if(state.useCurrencyCondition) {
 			CityEntityState.Condition_Currency cc = state.currencyCondition;
-			// Any type other than RegularCurrency reads the rainbow currency.
-			int count = cc.type == CityEntityState.CurrencyConditionType.RegularCurrency ? player.currency : player.rainbowCurrency;
+			// Any type other than Coins reads the rainbow currency.
+			int count = cc.type == CurrencyType.Coins ? player.currency : player.rainbowCurrency;
 			if(cc.comparison == Comparison.EqualTo && count != cc.amount)
 				return false;
 			if(cc.comparison == Comparison.MoreThan && count <= cc.amount)
@@ -380,7 +380,7 @@ public abstract class CityEntity : MonoBehaviour {
 				int charCount = chars.Count;
 				int count = 0;
 				// find all figures in the party/collection matching the comparison requirements
-				if(figureCondition.type == CityEntityState.FigureConditionType.Figure) {
+				if(figureCondition.type == CityEntityState.FigureConditionType.Character) {
 					for(int c = 0; c < charCount; ++c) {
 						if(chars[c].characterDefinition.uid == figureCondition.figureUID)
 							count++;
@@ -396,7 +396,7 @@ public abstract class CityEntity : MonoBehaviour {
 							count++;
 					}
 				} else {
-					// Any type other than Figure, Tag or MinLevel counts characters whose shiny
+					// Any type other than Character, Tag or MinLevel counts characters whose shiny
 					// rank is at least intValue1.
 					for(int c = 0; c < charCount; ++c) {
 						if(chars[c].shinyRank >= figureCondition.intValue1) 
@@ -456,7 +456,7 @@ public abstract class CityEntity : MonoBehaviour {
 						return false;
 				}
 				// the news flash must not have started yet
-				if(state.newsFlash.state == CityEntityState.MissionState.Any) {
+				if(state.newsFlash.state == CityEntityState.MissionState.Unassigned) {
 					if(communicator.IsActiveNewsFlash(state.newsFlash.uid) || player.HasCompletedNewsFlash(state.newsFlash.uid))
 						return false;
 				}
@@ -466,7 +466,7 @@ public abstract class CityEntity : MonoBehaviour {
 					(communicator.IsActiveNewsFlash(state.newsFlash.uid) || Player.instance.HasCompletedNewsFlash(state.newsFlash.uid)))
 					return false;
 				// the news flash must have started
-				if(state.newsFlash.state == CityEntityState.MissionState.Any && 
+				if(state.newsFlash.state == CityEntityState.MissionState.Unassigned && 
 					!communicator.IsActiveNewsFlash(state.newsFlash.uid) && !player.HasCompletedNewsFlash(state.newsFlash.uid))
 					return false;
 			}

@@ -272,7 +272,7 @@ public class CityEntityNPC : CityEntity
 		DailyMissionData mission = DailyMissionManager.instance.currentDailyMission;
 		// Battle missions match on the battle config's NPC, shopping missions on the mission
 		// location. Every other mission type returns false.
-		if(mission.type == DailyMissionType.Battle && mission.battleConfig.npcGuid == npcDef.guid) // Battle mission, matching NPC found
+		if(mission.type == DailyMissionType.DefeatNPC && mission.battleConfig.npcGuid == npcDef.guid) // Battle mission, matching NPC found
 		{
 			return true;
 		}

@@ -96,7 +96,7 @@ public class CityEntityState
 	public class Condition_Tournament
 	{
 		public string tournamentName;
-		public HasOrNot hasOrNot;
+		public IsOrNot hasOrNot;
 	}
 
 	[Serializable]

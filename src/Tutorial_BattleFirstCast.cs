@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using GameDataEditor;
 
 /// <summary>
 /// Stops the player's first cast halfway through, explains the charge, then lets the cast finish.

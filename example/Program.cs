@@ -1,0 +1,247 @@
+using System;
+using System.Globalization;
+using UnityEngine;
+
+// The console host: plays the engine's part for the city. It builds the city scene from the game's
+// classes as the scene file would hold them, runs its frames, and reads commands from standard input:
+//   tap NAME       taps the named object: its tk2dUIItem if it has one, else its point on the screen
+//   tap X Y        taps a screen point (pixels from the lower left of a 1024x768 screen)
+//   wait SECONDS   runs the game for that long
+//   quit           quits (so does the end of the input)
+// It prints what the game logs, and a status line after each command.
+public static class Program
+{
+	static NPCSpawnGroup spawnGroup;
+
+	public static void Main()
+	{
+		EngineHost.RegisterScene("City", BuildCity);
+		// The objects that live across scenes.
+		new GameObject("GameManager").AddComponent<GameManager>();
+		new GameObject("Player").AddComponent<Player>();
+		new GameObject("GFAudioManager").AddComponent<GFAudioManager>();
+		EngineHost.LoadScene("City");
+		EngineHost.Frame();
+		Console.WriteLine("City objects: NPC, PathNode, Shop, Gate, Balloon, Character, Mailbox, Parcel_1, Parcel_2; spawn point of the NPC: " + spawnGroup.GetSpawnPointForNPCEntity(GameObject.Find("NPC").GetComponent<CityEntityNPC>()).name);
+		Status();
+
+		string line;
+		while ((line = Console.ReadLine()) != null)
+		{
+			string[] words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0)
+				continue;
+			Console.WriteLine("> " + string.Join(" ", words));
+			float x, y;
+			if (words[0] == "quit")
+				break;
+			else if (words[0] == "wait" && words.Length == 2 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x))
+				EngineHost.Run(x);
+			else if (words[0] == "tap" && words.Length == 3 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x) && float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+				EngineHost.Tap(new Vector2(x, y));
+			else if (words[0] == "tap" && words.Length == 2)
+				Tap(words[1]);
+			else
+				Console.WriteLine("commands: tap NAME | tap X Y | wait SECONDS | quit");
+			// A tap's button comes up in the frame after it.
+			if (words[0] == "tap")
+				EngineHost.Frame();
+			Status();
+		}
+		EngineHost.Quit();
+	}
+
+	static void Tap(string name)
+	{
+		GameObject go = GameObject.Find(name);
+		if (go == null)
+		{
+			Console.WriteLine("nothing named " + name + " is showing");
+			return;
+		}
+		tk2dUIItem item = go.GetComponentInChildren<tk2dUIItem>();
+		if (item != null)
+			EngineHost.Tap(item);
+		else
+			EngineHost.Tap((Vector2)Camera.main.WorldToScreenPoint(go.transform.position));
+	}
+
+	// Time, the character, and what each city object shows.
+	static void Status()
+	{
+		CityEntityNPC npc = GameObject.Find("NPC").GetComponent<CityEntityNPC>();
+		Landmark landmark = npc.cityNPC != null ? npc.cityNPC.landmark : null;
+		GameObject timer = GameObject.Find("LandmarkIconCountdownText");
+		CityBalloon balloon = UnityEngine.Object.FindObjectOfType<CityBalloon>();
+		PathNode node = GameObject.Find("PathNode").GetComponent<PathNode>();
+		Vector3 at = CityController.instance.cityCharacter.transform.position;
+		Console.WriteLine(string.Format(CultureInfo.InvariantCulture,
+			"  [{0:0.0} s, {1}] character ({2:0.0}, {3:0.0}) | NPC: {4}, body {5}, landmark {6}{7} | path node forceStop {8} | gate {9} | balloon {10}",
+			Communicator.instance.GetCurrentTime(), Communicator.instance.isDayTime ? "day" : "night", at.x, at.y,
+			npc.activeState != null ? npc.activeState.name : "none", npc.cityNPC != null ? npc.cityNPC.name : "none",
+			landmark != null ? landmark.icon.sprite.CurrentSprite.name : "none", timer != null ? " " + timer.GetComponent<TMPro.TextMeshPro>().text : "",
+			node.forceStop, UnityEngine.Object.FindObjectOfType<CityAutomaticGate>().isInRange ? "open" : "closed",
+			balloon.isPopped ? (balloon.transform.Find("Body").gameObject.activeSelf ? "popping" : "popped") : "whole"));
+		PopupDialog popup = UnityEngine.Object.FindObjectOfType<PopupDialog>();
+		Console.WriteLine("  coins " + Player.instance.currency + " | missions: " + string.Join(", ", Player.instance.activeMissions.ConvertAll(m => m.uid + " (" + m.progress + (m.completed ? ", completed" : "") + ")"))
+			+ " | mailbox glint " + (GameObject.Find("Mailbox").transform.Find("Glint").gameObject.activeSelf ? "on" : "off") + " | " + QuestItemStatus("Parcel_1") + ", " + QuestItemStatus("Parcel_2")
+			+ (popup != null ? " | popup: " + popup.headerText.text + ", " + popup.amountText.text + ", confirm " + (popup.transform.Find("ConfirmButton").GetComponent<tk2dUIItem>().enabled ? "enabled" : "disabled") : ""));
+		DailyMissionData daily = DailyMissionManager.instance.currentDailyMission;
+		DailyMissionGUI panel = UnityEngine.Object.FindObjectOfType<DailyMissionGUI>();
+		Console.WriteLine("  daily mission: " + (daily != null ? daily.description : "none") + (panel != null ? " | panel: " + panel.timerText.text : "")
+			+ (Communicator.instance.MissionScrollerActive ? " | missions list: " + GameObject.Find("Missions").GetComponent<TMPro.TextMeshPro>().text.Replace("\n", " / ") : ""));
+	}
+
+	// The city scene.
+	static void BuildCity()
+	{
+		Transform cameraHolder = new GameObject("CameraHolder").transform;
+		Camera camera = Make("Main Camera", 0f, 0f, cameraHolder).AddComponent<Camera>();
+		camera.tag = "MainCamera";
+		camera.orthographic = true;
+		camera.orthographicSize = 6f;
+		camera.transform.localPosition = new Vector3(0f, 0f, -10f);
+		CameraPinchZoomer zoomer = camera.gameObject.AddComponent<CameraPinchZoomer>();
+
+		Communicator communicator = Make("Communicator", 0f, 0f, null, false).AddComponent<Communicator>();
+		Set(communicator, "_dayLength", 120f, "_nightStart", 80f);
+		// The communicator's missions list: its button (shown once a mission is taken), the list and its close button.
+		GameObject missions = Make("Missions", 0f, 0f, communicator.transform, false);
+		Set(communicator, "_missionsButton", Make("MissionsButton", 8f, 5f, communicator.transform, false).AddComponent<tk2dUIItem>(), "_missionScroller", missions,
+			"_missionListText", missions.AddComponent<TMPro.TextMeshPro>(), "_missionScrollerCloseButton", Make("MissionsCloseButton", 3f, 3f, missions.transform).AddComponent<tk2dUIItem>());
+		communicator.gameObject.SetActive(true);
+		Make("DayNightCard", 0f, 0f).AddComponent<DayNightCard>();
+		CityCharacter character = Make("Character", -6f, -2f).AddComponent<CityCharacter>();
+		character.gameObject.AddComponent<tk2dSprite>();
+		// The controller's camera holder is the camera with its zoom (the quest items read the camera through it).
+		CityController city = Make("CityController", 0f, 0f, null, false).AddComponent<CityController>();
+		Set(city, "_pinchZoomer", zoomer, "_cityCharacter", character, "_cameraHolder", camera.transform, "_communicator", communicator,
+			"_cityName", CityName.JumpCity, "_dailyMissionButton", Make("DailyMissionButton", 7f, 5f).AddComponent<tk2dUIItem>());
+		city.gameObject.SetActive(true);
+
+		// An NPC: by day it gives its mission, by night it greets in its night body.
+		GameObject npc = Make("NPC", 2f, 0f, null, false);
+		npc.AddComponent<BoxCollider>();
+		npc.AddComponent<TransformLink>();
+		npc.AddComponent<tk2dUIItem>();
+		CityEntityStateNPC day = new CityEntityStateNPC("Day"), night = new CityEntityStateNPC("Night");
+		Set(day, "_useTimeOfDay", true, "_timeOfDay", TimeOfDay.Day, "_mainConversation", Resources.Load<Conversation>("Conversations/Citizen_Main"));
+		Set(night, "_useTimeOfDay", true, "_timeOfDay", TimeOfDay.Night, "_greetingConversation", Resources.Load<Conversation>("Conversations/Citizen_Greeting"), "_prefabPathOverride", "Prefabs/City/NPCs/NPC_Citizen_Night");
+		CityEntityNPC npcEntity = npc.AddComponent<CityEntityNPC>();
+		Set(npcEntity, "_guid", "city_npc_citizen", "_npcUID", "npc_citizen", "_states", new[] { day, night });
+		npc.SetActive(true);
+		NPCSpawnPoint spawnPoint = Make("SpawnPoint_Citizen", 2f, 0f).AddComponent<NPCSpawnPoint>();
+		spawnPoint.npcEntity = npcEntity;
+		spawnGroup = new NPCSpawnGroup { name = "Day", timeOfDay = TimeOfDay.Day, spawnPoints = new[] { spawnPoint } };
+
+		// A path node that stops the character at night.
+		GameObject node = Make("PathNode", 0f, -2f, null, false);
+		CityEntityStatePathNode stop = new CityEntityStatePathNode("NightStop");
+		Set(stop, "_useTimeOfDay", true, "_timeOfDay", TimeOfDay.Night, "_overrideSettings", new CityEntityStatePathNode.PathNodeOverrideSettings { overrideForceStop = true, forceStopOverride = true });
+		Set(node.AddComponent<CityEntityPathNode>(), "_pathNode", node.GetComponent<PathNode>(), "_states", new[] { stop });
+		node.SetActive(true);
+
+		// A shop, open.
+		GameObject shop = Make("Shop", 6f, 1f, null, false);
+		GameObject pad = Make("Pad", 6f, 0f, shop.transform);
+		pad.AddComponent<tk2dSprite>();
+		Set(shop.AddComponent<CityBuilding>(), "_boxCollider", shop.AddComponent<BoxCollider>(), "_animator", Animate(shop, "Shop_idle", 1f, true),
+			"_buildingPad", pad.AddComponent<BuildingPad>(), "_uiItem", shop.AddComponent<tk2dUIItem>(), "_sign", shop.AddComponent<CityShopSign>(), "_isOpen", true);
+		shop.SetActive(true);
+
+		// The gate opens as the character comes within 1.5 units.
+		GameObject gate = Make("Gate", -3f, -2f);
+		gate.AddComponent<tk2dSprite>();
+		Animator gateAnimator = Animate(gate, "Gate_close", 0.6f, false);
+		gateAnimator.states.Add(new AnimatorState { name = "Gate_open", length = 0.6f });
+		Set(gate.AddComponent<CityAutomaticGate>(), "_checkDistance", 1.5f, "_animator", gateAnimator, "_openStateName", "Gate_open", "_closeStateName", "Gate_close",
+			"openSound", Resources.Load<AudioClip>("Audio/SFX/sfx_city_gate_open"), "closeSound", Resources.Load<AudioClip>("Audio/SFX/sfx_city_gate_close"));
+
+		// A balloon that pops when tapped.
+		GameObject balloonGO = Make("Balloon", -5f, 3f, null, false);
+		balloonGO.AddComponent<BoxCollider>();
+		balloonGO.AddComponent<TransformLink>();
+		GameObject body = Make("Body", -5f, 3f, balloonGO.transform);
+		body.AddComponent<tk2dSprite>();
+		body.AddComponent<AEAnimatorTk2d>();
+		AEControllerTk2d ae = body.AddComponent<AEControllerTk2d>();
+		Set(ae, "_clips", new[] { new AEController.Clip { name = "idle", length = 2f, loop = true }, new AEController.Clip { name = "pop", length = 0.5f } });
+		CityBalloon balloon = balloonGO.AddComponent<CityBalloon>();
+		Set(balloon, "_guid", new NewGUID { guid = "city_balloon_1" }, "_animator", Animate(Make("Float", -5f, 3f, balloonGO.transform), "Balloon_float", 2f, true),
+			"_balloonGO", body, "_aeController", ae, "_popSound", Resources.Load<AudioClip>("Audio/SFX/sfx_city_balloon_pop"), "_popSoundDelay", 0.1f);
+		balloonGO.AddComponent<tk2dUIItem>().OnClick += balloon.Pop;
+		balloonGO.SetActive(true);
+
+		// The missions' objects: the mailbox, two quest items of the Find mission, the manager that moves
+		// missions along, the GUI camera (popups sit at its middle anchor) and the GUI's mission flag icon.
+		Make("CommunicatorManager", 0f, 0f).AddComponent<CommunicatorManager>();
+		GameObject gui = Make("GUICamera", 5000f, 0f, null, false);
+		gui.transform.position = new Vector3(5000f, 0f, -1000f);
+		Camera guiCamera = gui.AddComponent<Camera>();
+		guiCamera.orthographic = true;
+		guiCamera.orthographicSize = 384f;
+		guiCamera.depth = 1f;
+		guiCamera.cullingMask = 1 << LayerMask.NameToLayer("UI");
+		Set(gui.AddComponent<GUICamera>(), "_anchorMiddleCenter", Make("AnchorMiddleCenter", 5000f, 0f, gui.transform).transform);
+		gui.SetActive(true);
+		GameObject gameUI = Make("GameUI", 5000f, 0f, gui.transform, false);
+		Set(gameUI.AddComponent<GameUI>(), "_missionFlagIcon", Make("MissionFlagIcon", 5400f, 300f, gameUI.transform).transform);
+		gameUI.SetActive(true);
+		GameObject mailboxGO = Make("Mailbox", -2f, -4f, null, false);
+		mailboxGO.AddComponent<tk2dSprite>();
+		Animator mailboxAnimator = Animate(mailboxGO, "ShopBuilding_AnimIdle", 1f, true);
+		mailboxAnimator.states.Add(new AnimatorState { name = "ShopBuilding_AnimTap", length = 0.5f });
+		CityMailbox mailbox = mailboxGO.AddComponent<CityMailbox>();
+		Set(mailbox, "_animator", mailboxAnimator, "_uiItem", mailboxGO.AddComponent<tk2dUIItem>(), "_collider", mailboxGO.AddComponent<BoxCollider>(), "_glint", Make("Glint", -2f, -3.5f, mailboxGO.transform),
+			"_emptyConvo", Resources.Load<Conversation>("Conversations/Mailbox_Empty"), "_gotMailConvo", Resources.Load<Conversation>("Conversations/Mailbox_GotMail"));
+		mailboxGO.SetActive(true);
+		// The scene also hooks the mailbox's tap to Interact (the item's click target).
+		mailboxGO.GetComponent<tk2dUIItem>().OnClick += mailbox.Interact;
+		QuestItem("Parcel_1", "city_parcel_1", -4f, 3f, true);
+		QuestItem("Parcel_2", "city_parcel_2", 5f, -3f, false);
+	}
+
+	// A quest item of the Find mission's item (500), and its model: tappable, with its glint.
+	static void QuestItem(string name, string guid, float x, float y, bool unique)
+	{
+		GameObject go = Make(name, x, y, null, false);
+		GameObject modelGO = Make("Model", x, y, go.transform);
+		modelGO.AddComponent<tk2dSprite>();
+		CityQuestItemModel model = modelGO.AddComponent<CityQuestItemModel>();
+		model.uiItem = modelGO.AddComponent<tk2dUIItem>();
+		model.boxCollider = modelGO.AddComponent<BoxCollider>();
+		model.transformLink = modelGO.AddComponent<TransformLink>();
+		model.glint = Make("Glint", x, y + 0.5f, modelGO.transform);
+		Set(go.AddComponent<CityQuestItem>(), "_guid", guid, "_itemUID", 500, "_itemModel", model, "_isUnique", unique);
+		go.SetActive(true);
+	}
+
+	static string QuestItemStatus(string name)
+	{
+		CityQuestItem item = GameObject.Find(name).GetComponent<CityQuestItem>();
+		return name + " " + (item.itemModel.gameObject.activeSelf ? (item.canCollect ? "glinting" : "shown") : "hidden");
+	}
+
+	static GameObject Make(string name, float x, float y, Transform parent = null, bool active = true)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(active);
+		go.transform.SetParent(parent, false);
+		go.transform.position = new Vector3(x, y, 0f);
+		return go;
+	}
+
+	static Animator Animate(GameObject go, string state, float length, bool loop)
+	{
+		Animator animator = go.AddComponent<Animator>();
+		animator.states.Add(new AnimatorState { name = state, length = length, loop = loop });
+		return animator;
+	}
+
+	// Sets serialized fields as the scene file would: name, value, name, value...
+	static void Set(object target, params object[] fieldsAndValues)
+	{
+		for (int i = 0; i + 1 < fieldsAndValues.Length; i += 2)
+			EngineHost.SetField(target, (string)fieldsAndValues[i], fieldsAndValues[i + 1]);
+	}
+}

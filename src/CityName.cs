@@ -1,0 +1,9 @@
+/// <summary>
+/// The cities the map can be
+/// </summary>
+public enum CityName
+{
+	JumpCity,
+	Gotham,
+	Metropolis
+}

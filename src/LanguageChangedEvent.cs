@@ -1,0 +1,6 @@
+/// <summary>
+/// Raised through the EventMessenger after the game's language has changed
+/// </summary>
+public class LanguageChangedEvent
+{
+}

@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// One requirement the player must meet before battling an NPC.
+/// </summary>
+[Serializable]
+public class NPCBattleCondition
+{
+}

@@ -1,0 +1,41 @@
+// Stand-in for 2D Toolkit's UI items: tk2dUIItem (a tappable button raising C# events), the toggle button
+// control, and the scrollable area. Taps come from the host (EngineHost.Tap(tk2dUIItem)); an item only
+// reacts while it is enabled and active in the hierarchy.
+using System;
+using UnityEngine;
+
+public class tk2dUIItem : MonoBehaviour
+{
+	public event Action OnClick;
+
+	/// <summary>A press and release over the item, delivered as by tk2d's UI manager (OnClick is the one event the code uses).</summary>
+	internal void Tapped()
+	{
+		if (!isActiveAndEnabled) return;
+		// An exception in a handler is logged and the frame goes on, as in the engine's player loop.
+		try { if (OnClick != null) OnClick(); }
+		catch (Exception e) { Debug.LogException(e); }
+	}
+}
+
+/// <summary>Base of tk2d's UI controls: the item that drives the control.</summary>
+public abstract class tk2dUIBaseItemControl : MonoBehaviour
+{
+	public tk2dUIItem uiItem;
+}
+
+/// <summary>A button that flips between on and off each time its item is clicked.</summary>
+public class tk2dUIToggleButton : tk2dUIBaseItemControl
+{
+	[SerializeField] bool isOn;
+	public bool IsOn { get { return isOn; } set { isOn = value; } }
+
+	void OnEnable() { if (uiItem) uiItem.OnClick += Toggle; }
+	void OnDisable() { if (uiItem) uiItem.OnClick -= Toggle; }
+	void Toggle() { IsOn = !IsOn; }
+}
+
+/// <summary>The scrolling panel that holds a list's entries.</summary>
+public class tk2dUIScrollableArea : MonoBehaviour
+{
+}
