@@ -6,6 +6,7 @@ using UnityEngine;
 // classes as the scene file would hold them, runs its frames, and reads commands from standard input:
 //   tap NAME       taps the named object: its tk2dUIItem if it has one, else its point on the screen
 //   tap X Y        taps a screen point (pixels from the lower left of a 1024x768 screen)
+//   drag NAME NAME presses the first object's tk2dUIItem, moves to the second object, releases there
 //   wait SECONDS   runs the game for that long
 //   quit           quits (so does the end of the input)
 // It prints what the game logs, and a status line after each command.
@@ -16,6 +17,7 @@ public static class Program
 	public static void Main()
 	{
 		EngineHost.RegisterScene("City", BuildCity);
+		EngineHost.RegisterScene(CityController.TITAN_TOWER_SCENE, () => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Tower/TitanTower")));
 		// The objects that live across scenes.
 		new GameObject("GameManager").AddComponent<GameManager>();
 		new GameObject("Player").AddComponent<Player>();
@@ -41,8 +43,10 @@ public static class Program
 				EngineHost.Tap(new Vector2(x, y));
 			else if (words[0] == "tap" && words.Length == 2)
 				Tap(words[1]);
+			else if (words[0] == "drag" && words.Length == 3)
+				Drag(words[1], words[2]);
 			else
-				Console.WriteLine("commands: tap NAME | tap X Y | wait SECONDS | quit");
+				Console.WriteLine("commands: tap NAME | tap X Y | drag NAME NAME | wait SECONDS | quit");
 			// A tap's button comes up in the frame after it.
 			if (words[0] == "tap")
 				EngineHost.Frame();
@@ -66,9 +70,32 @@ public static class Program
 			EngineHost.Tap((Vector2)Camera.main.WorldToScreenPoint(go.transform.position));
 	}
 
-	// Time, the character, and what each city object shows.
+	static void Drag(string from, string to)
+	{
+		GameObject a = GameObject.Find(from), b = GameObject.Find(to);
+		if (a == null || b == null)
+		{
+			Console.WriteLine("nothing named " + (a == null ? from : to) + " is showing");
+			return;
+		}
+		EngineHost.Press(a.GetComponentInChildren<tk2dUIItem>());
+		EngineHost.Move(b.GetCameraRenderingObject().WorldToScreenPoint(b.transform.position));
+		EngineHost.Release();
+	}
+
+	// Time, the character, and what each city object shows; in the tower, its page, the ability slots and the bubble.
 	static void Status()
 	{
+		TitanTowerController tower = TitanTowerController.instance;
+		if (tower != null)
+		{
+			AbilityCustomization custom = tower.characterView.abilityCustomization;
+			PopUpBubble bubble = UnityEngine.Object.FindObjectOfType<PopUpBubble>();
+			Console.WriteLine("  tower: " + tower.CurPage + (custom.gameObject.activeInHierarchy ? " | " + string.Join(", ", Array.ConvertAll(custom.dropSlots, s => s.name + ": "
+				+ (s.button != null ? s.button.name + " " + s.button.abilityData.name : "-") + (s.isLocked ? " locked" : "") + string.Concat(Array.ConvertAll(s.textLines, t => t.gameObject.activeSelf ? " " + t.text : "")))) : "")
+				+ (bubble != null && bubble.IsShowing ? " | bubble: " + bubble.GetComponentInChildren<TMPro.TextMeshPro>().text : ""));
+			return;
+		}
 		CityEntityNPC npc = GameObject.Find("NPC").GetComponent<CityEntityNPC>();
 		Landmark landmark = npc.cityNPC != null ? npc.cityNPC.landmark : null;
 		GameObject timer = GameObject.Find("LandmarkIconCountdownText");
@@ -89,7 +116,7 @@ public static class Program
 		DailyMissionData daily = DailyMissionManager.instance.currentDailyMission;
 		DailyMissionGUI panel = UnityEngine.Object.FindObjectOfType<DailyMissionGUI>();
 		Console.WriteLine("  daily mission: " + (daily != null ? daily.description : "none") + (panel != null ? " | panel: " + panel.timerText.text : "")
-			+ (Communicator.instance.MissionScrollerActive ? " | missions list: " + GameObject.Find("Missions").GetComponent<TMPro.TextMeshPro>().text.Replace("\n", " / ") : ""));
+			+ (Communicator.instance.MissionScrollerActive() ? " | missions list: " + GameObject.Find("Missions").GetComponent<TMPro.TextMeshPro>().text.Replace("\n", " / ") : ""));
 	}
 
 	// The city scene.
@@ -173,7 +200,8 @@ public static class Program
 		balloonGO.SetActive(true);
 
 		// The missions' objects: the mailbox, two quest items of the Find mission, the manager that moves
-		// missions along, the GUI camera (popups sit at its middle anchor) and the GUI's mission flag icon.
+		// missions along, the GUI camera (popups sit at its middle anchor) and, under that camera, the GUI's mission flag
+		// icon (a collected quest item finds the camera from the icon, GetComponentInParent<Camera>, and flies to it).
 		Make("CommunicatorManager", 0f, 0f).AddComponent<CommunicatorManager>();
 		GameObject gui = Make("GUICamera", 5000f, 0f, null, false);
 		gui.transform.position = new Vector3(5000f, 0f, -1000f);

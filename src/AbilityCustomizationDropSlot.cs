@@ -1,9 +1,4 @@
 using UnityEngine;
-using tk2dRuntime.TileMap;
-using DarkTonic.MasterAudio;
-using Anima2D;
-using TouchScript.Gestures;
-using UnityEngine.UI;
 using System;
 using TMPro;
 

@@ -17,4 +17,13 @@ public class AbilityData : ScriptableObject
 	/// Damage of each use, in percent of the user's attack.
 	/// </summary>
 	public int power = 100;
+
+	public AbilityType type;
+	public StatusEffectName statusEffect;
+	public StatusEffectName secondaryStatusEffect;
+	public ActionMeterEffect actionMeterEffect;
+	/// <summary>
+	/// The effect's strength (a TeamStatBuff's stat change: above 0 a buff, else a debuff).
+	/// </summary>
+	public RangedInt rangedIntValue1 = new RangedInt();
 }

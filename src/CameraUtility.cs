@@ -6,17 +6,20 @@ using UnityEngine;
 public static class CameraUtility
 {
 	/// <summary>
-	/// The first camera whose culling mask holds the object's layer, or null when none draws it.
+	/// The camera that draws the object: of the enabled cameras whose culling mask holds the
+	/// object's layer, the one drawn last (the highest depth), so the one the object is seen
+	/// through. Null when none draws it.
 	/// </summary>
 	public static Camera GetCameraRenderingObject(this GameObject obj)
 	{
 		int layerMask = 1 << obj.layer;
+		Camera renderingCamera = null;
 		foreach(Camera camera in Camera.allCameras)
 		{
-			if((camera.cullingMask & layerMask) != 0)
-				return camera;
+			if((camera.cullingMask & layerMask) != 0 && (renderingCamera == null || camera.depth >= renderingCamera.depth))
+				renderingCamera = camera;
 		}
-		return null;
+		return renderingCamera;
 	}
 
 	/// <summary>

@@ -25,6 +25,31 @@ public class Character
 		get { return _shinyRank; }
 	}
 
+	[SerializeField]
+	private int _shininess;
+	/// <summary>
+	/// Raised by feeding other figures to this one.
+	/// </summary>
+	public int shininess
+	{
+		get { return _shininess; }
+	}
+
+	public void AddShininess(int amount)
+	{
+		_shininess += amount;
+	}
+
+	[SerializeField]
+	private bool _modChipUnlocked;
+	/// <summary>
+	/// Whether the figure's mod chip slot is open.
+	/// </summary>
+	public bool modChipUnlocked
+	{
+		get { return _modChipUnlocked; }
+	}
+
 	public CharacterDefinition characterDefinition
 	{
 		get { return GameManager.instance.characterDatabase.GetCharacter(_uid); }

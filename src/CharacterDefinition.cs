@@ -13,6 +13,10 @@ public class CharacterDefinition
 	/// The localization key of the character's name (sheets NPCS, FIGS).
 	/// </summary>
 	public string characterNameKey;
+	public string characterName
+	{
+		get { return Language.Get(characterNameKey, "NPCS,FIGS"); }
+	}
 	/// <summary>
 	/// Whether the character is released in the game.
 	/// </summary>

@@ -42,9 +42,9 @@ public class Communicator : MonoBehaviour
 	/// <summary>
 	/// Whether the missions list is showing.
 	/// </summary>
-	public bool MissionScrollerActive
+	public bool MissionScrollerActive()
 	{
-		get { return _missionScroller != null && _missionScroller.activeSelf; }
+		return _missionScroller != null && _missionScroller.activeSelf;
 	}
 
 	private float currentTime;

@@ -18,6 +18,14 @@ public static class ExtensionMethods
 	}
 
 	/// <summary>
+	/// The last element of the list, left in it. The list must not be empty.
+	/// </summary>
+	public static T GetLastItem<T>(this List<T> list)
+	{
+		return list[list.Count - 1];
+	}
+
+	/// <summary>
 	/// Puts the GameObject and everything under it on the layer.
 	/// </summary>
 	public static void SetLayerRecursively(this GameObject gameObject, int layer)

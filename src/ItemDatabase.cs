@@ -9,6 +9,11 @@ public class ItemDatabase : ScriptableObject
 	[SerializeField]
 	private List<ItemDefinition> _items = new List<ItemDefinition>();
 
+	public List<ItemDefinition> items
+	{
+		get { return _items; }
+	}
+
 	/// <summary>
 	/// The item with the uid, or null when there is none
 	/// </summary>

@@ -27,6 +27,8 @@ public class Player : MonoBehaviour
 		public List<Character> characters = new List<Character>();
 		// Indexes into characters.
 		public List<int> activeParty = new List<int>();
+		// Uids of the equipped accessories.
+		public List<int> activeAccessories = new List<int>();
 		public List<string> completedTournaments = new List<string>();
 		public List<NewsFlashData> newsFlashes = new List<NewsFlashData>();
 		public List<string> unlockedAchievements = new List<string>();
@@ -429,6 +431,14 @@ public class Player : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Whether the player owns a figure of at least the given level whose mod chip is unlocked.
+	/// </summary>
+	public bool HasCharacterAtLevelAndModChipUnlocked(int level)
+	{
+		return data.characters.Exists(character => character.level >= level && character.modChipUnlocked);
+	}
+
+	/// <summary>
 	/// The figures of the active party, in party order.
 	/// </summary>
 	public List<Character> activeParty
@@ -445,6 +455,20 @@ public class Player : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Takes an owned figure out of the collection (and out of the party).
+	/// </summary>
+	public void RemoveCharacter(Character character)
+	{
+		List<Character> party = activeParty;
+		party.Remove(character);
+		data.characters.Remove(character);
+		data.activeParty = party.ConvertAll(x => data.characters.IndexOf(x));
+		Save();
+		if(CharacterCollectionChanged != null)
+			CharacterCollectionChanged();
+	}
+
+	/// <summary>
 	/// Makes the given owned figures the active party.
 	/// </summary>
 	public void SetActiveParty(List<Character> party)
@@ -453,6 +477,38 @@ public class Player : MonoBehaviour
 		Save();
 		if(PartyChanged != null)
 			PartyChanged();
+	}
+
+	// ------- Accessories --------
+
+	/// <summary>
+	/// The accessories the player owns: the items that are accessories.
+	/// </summary>
+	public List<AccessoryItemDefinition> accessories
+	{
+		get { return data.items.ConvertAll(x => GameManager.instance.itemDatabase.GetItem(x.itemUID) as AccessoryItemDefinition).FindAll(x => x != null); }
+	}
+
+	/// <summary>
+	/// The equipped accessories.
+	/// </summary>
+	public List<AccessoryItemDefinition> activeAccessories
+	{
+		get { return data.activeAccessories.ConvertAll(uid => (AccessoryItemDefinition)GameManager.instance.itemDatabase.GetItem(uid)); }
+	}
+
+	public void EquipAccessory(AccessoryItemDefinition accessory)
+	{
+		if(data.activeAccessories.Contains(accessory.uid))
+			return;
+		data.activeAccessories.Add(accessory.uid);
+		Save();
+	}
+
+	public void UnequipAllAccessories()
+	{
+		data.activeAccessories.Clear();
+		Save();
 	}
 
 	// ------- Conversations, tournaments, news flashes --------

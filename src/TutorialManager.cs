@@ -9,8 +9,9 @@ using UnityEngine;
 /// the list that has a step not yet done and whose isGameStateValid holds plays those steps one
 /// after the other, each as a coroutine on this manager, then its CleanUp. A step is done by its
 /// name, whichever tutorial played it, and is kept in the save; finishing one completes
-/// CoreGameTutorial's Step of the same name. The manager lives across scene loads, so a tutorial
-/// can lead from one scene into another.
+/// CoreGameTutorial's Step of the same name. No tutorial starts while the loading cover swaps
+/// scenes. The manager lives across scene loads, so a tutorial can lead from one scene into
+/// another.
 /// </summary>
 public class TutorialManager : MonoBehaviour
 {
@@ -40,7 +41,8 @@ public class TutorialManager : MonoBehaviour
 
 	void Update()
 	{
-		if(currentTutorial != null)
+		// One at a time, and none while the loading cover is swapping scenes.
+		if(currentTutorial != null || !LoadingScreenCover.allowInit)
 			return;
 
 		foreach(Tutorial tutorial in _tutorials)

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using GameDataEditor;
 
 /// <summary>
 /// Walks the player from the city tower button into the tower, then through opening accessories,

@@ -217,6 +217,10 @@ public class DailyMissionTests : IDisposable
 		Func<double> shown = () => TimeSpan.Parse(gui.timerText.text.Substring(gui.timerText.text.Length - 8)).TotalSeconds;
 		Assert.InRange(shown() - Mission.GetTimeSpanRemaining().TotalSeconds, -2, 2);
 		double before = shown();
+		DailyMissionManager.debugTimeOffset += TimeSpan.FromHours(2);
+		EngineHost.Run(1.1f);
+		Assert.InRange(before - shown(), 7199, 7203);
+		before = shown();
 		EngineHost.Tap(gui.debugFastForwardHour);
 		EngineHost.Tap(gui.debugFastForwardMin);
 		EngineHost.Tap(gui.debugFastForwardSec);
@@ -234,7 +238,7 @@ public class DailyMissionTests : IDisposable
 		// Confirm gives the mission and opens the missions list with it.
 		EngineHost.Tap(gui.confirmButton);
 		Assert.True(Player.instance.HasActiveMission(Mission.uid));
-		Assert.True(CityController.instance.communicator.MissionScrollerActive);
+		Assert.True(CityController.instance.communicator.MissionScrollerActive());
 		Assert.Contains(Mission.description, missionList.text);
 		Assert.False(gui.gameObject.activeSelf);
 		Assert.True(CityController.instance.cityCharacter.AllowInput);

@@ -214,6 +214,20 @@ public class MenuTests : IDisposable
 		}
 	}
 
+	[Fact]
+	public void SkinManager_AppliesTheNamedSkinAndIgnoresANameThatIsNoCharacter()
+	{
+		Game();
+		var banner = new GameObject("Banner").AddComponent<tk2dSprite>();
+		EngineHost.SetField(GameSkinManager.instance, "_skins", new[] { new GameSkinManager.GameSkin { name = "BEASTBOY",
+			sprites = new[] { new GameSkinManager.SkinnedSprite { sprite = banner, spriteName = "gui_banner_beastboy" } } } });
+		GameSkinManager.instance.ChangeGameSkin("TITAN");
+		Assert.Equal(CityCharacterType.Robin, CityCharacter.characterType);
+		GameSkinManager.instance.ChangeGameSkin("BEASTBOY");
+		Assert.Equal(CityCharacterType.BeastBoy, CityCharacter.characterType);
+		Assert.Equal("gui_banner_beastboy", banner.CurrentSprite.name);
+	}
+
 	[Theory]
 	[InlineData(LanguageCode.EN, false, -10f, 60f, "Raven")]
 	[InlineData(LanguageCode.TR, true, -10f, 60f, "Raven")]

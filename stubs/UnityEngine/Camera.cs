@@ -4,11 +4,8 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
 	public sealed class Camera : Behaviour
 	{
-		float m_Aspect = -1f;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public float fieldOfView { get; set; } = 60f;
@@ -16,24 +13,12 @@ namespace UnityEngine
 		public float farClipPlane { get; set; } = 1000f;
 		public int cullingMask { get; set; } = -1;
 		public float depth { get; set; }
-		public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-		public Texture targetTexture { get; set; }
-		public Rect pixelRect
-		{
-			get { var r = rect; return new Rect(r.x * Screen.width, r.y * Screen.height, r.width * Screen.width, r.height * Screen.height); }
-			set => rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height);
-		}
-		public int pixelWidth => (int)pixelRect.width;
-		public int pixelHeight => (int)pixelRect.height;
-		public float aspect { get { if (m_Aspect > 0f) return m_Aspect; var p = pixelRect; return p.height > 0f ? p.width / p.height : 1f; } set => m_Aspect = value; }
-		public void ResetAspect() => m_Aspect = -1f;
+		// The camera draws the whole screen.
+		static Rect pixelRect => new Rect(0f, 0f, Screen.width, Screen.height);
+		static float aspect => Screen.height > 0 ? (float)Screen.width / Screen.height : 1f;
 
 		public static Camera main => allCameras.Where(c => c.CompareTag("MainCamera")).FirstOrDefault();
 		public static Camera[] allCameras => EngineCore.FindObjects(typeof(Camera), false).Cast<Camera>().Where(c => c.enabled).OrderBy(c => c.depth).ToArray();
-		public static int allCamerasCount => allCameras.Length;
-		public static Camera current => null;
 
 		// Half extents of the view at distance z (along the camera's forward axis).
 		Vector2 HalfSize(float z) { float h = orthographic ? orthographicSize : z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); return new Vector2(h * aspect, h); }
@@ -59,7 +44,6 @@ namespace UnityEngine
 			var p = ScreenToWorldPoint(new Vector3(position.x, position.y, 1f));
 			return new Ray(transform.position, p - transform.position);
 		}
-		public Ray ViewportPointToRay(Vector3 position) => ScreenPointToRay(ViewportToScreenPoint(position));
 
 		// The world-space box the camera sees (used for OnBecameVisible).
 		internal Bounds ViewBounds()
@@ -74,20 +58,17 @@ namespace UnityEngine
 		{
 			orthographic = other.orthographic; orthographicSize = other.orthographicSize; fieldOfView = other.fieldOfView;
 			nearClipPlane = other.nearClipPlane; farClipPlane = other.farClipPlane; cullingMask = other.cullingMask; depth = other.depth;
-			backgroundColor = other.backgroundColor; clearFlags = other.clearFlags; rect = other.rect; m_Aspect = other.m_Aspect; targetTexture = other.targetTexture;
 			transform.position = other.transform.position; transform.rotation = other.transform.rotation;
 			gameObject.layer = other.gameObject.layer;
 		}
-		public void Render() { }
 	}
 
 	public struct Ray
 	{
 		Vector3 m_Origin, m_Direction;
 		public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
-		public Vector3 origin { get => m_Origin; set => m_Origin = value; }
-		public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
+		public Vector3 origin => m_Origin;
+		public Vector3 direction => m_Direction;
 		public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
-		public override string ToString() => $"Origin: {m_Origin}, Dir: {m_Direction}";
 	}
 }

@@ -206,11 +206,7 @@ namespace UnityEngine
 				Step(co);
 			}
 		}
-
-		// Invoke / InvokeRepeating
-		internal static void AddInvoke(MonoBehaviour mb, string method, float time, float repeat) => invokes.Add((mb, method, Time.time + time, repeat));
 		internal static void CancelInvokes(MonoBehaviour mb, string method) => invokes.RemoveAll(i => i.owner == (object)mb && (method == null || i.method == method));
-		internal static bool IsInvoking(MonoBehaviour mb, string method) => invokes.Any(i => i.owner == (object)mb && (method == null || i.method == method));
 		static void RunInvokes()
 		{
 			foreach (var inv in invokes.ToArray())

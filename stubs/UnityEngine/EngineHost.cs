@@ -16,7 +16,6 @@ namespace UnityEngine
 		public static event Action<string> Log;
 		// Exceptions thrown by game code inside messages, coroutines and events (the engine logs them and goes on, as Unity does).
 		public static List<Exception> Exceptions { get; } = new List<Exception>();
-		public static bool QuitRequested => Application.quitRequested;
 
 		// Hooks for the other stand-ins (tk2d, DOTween...): input handling at the start of a frame, updates after Update, cleanup on Reset.
 		internal static event Action FrameInput, FrameUpdate, OnReset;
@@ -39,7 +38,6 @@ namespace UnityEngine
 			DefaultPaths();
 			Screen.SetResolution(1024, 768, true);
 			Application.persistentDataPath = NewDataPath();
-			Application.quitRequested = false;
 			PlayerPrefs.Reset();
 			Exceptions.Clear();
 		}
@@ -98,7 +96,7 @@ namespace UnityEngine
 		// Scenes are built in code: SceneManager.LoadScene(name) destroys what is not DontDestroyOnLoad, then runs the builder.
 		public static void RegisterScene(string name, Action build) => SceneManager.builders[name] = build;
 		// Loads a registered scene now (between frames).
-		public static void LoadScene(string name) => SceneManager.LoadNow(name, LoadSceneMode.Single);
+		public static void LoadScene(string name) => SceneManager.LoadNow(name);
 
 		// Sends OnApplicationQuit to the active behaviours and saves PlayerPrefs.
 		public static void Quit() => EngineCore.Quit();

@@ -1,46 +1,8 @@
-// Stand-in for the Unity engine: UnityEngine.Events (UnityEvent and UnityAction).
+// Stand-in for the Unity engine: UnityEngine.Events (UnityEvent, which the code only declares as a field type).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
-	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-
 	[Serializable]
-	public abstract class UnityEventBase
-	{
-		public int GetPersistentEventCount() => 0;
-	}
-
-	// Listeners are runtime calls (AddListener): like Unity, they are not copied by Instantiate.
-	[Serializable]
-	public class UnityEvent : UnityEventBase
-	{
-		[NonSerialized] readonly List<UnityAction> calls = new List<UnityAction>();
-		public void AddListener(UnityAction call) => calls.Add(call);
-		public void RemoveListener(UnityAction call) => calls.Remove(call);
-		public void RemoveAllListeners() => calls.Clear();
-		public void Invoke() { foreach (var c in calls.ToArray()) c(); }
-	}
-	[Serializable]
-	public class UnityEvent<T0> : UnityEventBase
-	{
-		[NonSerialized] readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
-		public void AddListener(UnityAction<T0> call) => calls.Add(call);
-		public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-		public void RemoveAllListeners() => calls.Clear();
-		public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); }
-	}
-	[Serializable]
-	public class UnityEvent<T0, T1> : UnityEventBase
-	{
-		[NonSerialized] readonly List<UnityAction<T0, T1>> calls = new List<UnityAction<T0, T1>>();
-		public void AddListener(UnityAction<T0, T1> call) => calls.Add(call);
-		public void RemoveListener(UnityAction<T0, T1> call) => calls.Remove(call);
-		public void RemoveAllListeners() => calls.Clear();
-		public void Invoke(T0 arg0, T1 arg1) { foreach (var c in calls.ToArray()) c(arg0, arg1); }
-	}
+	public class UnityEvent { }
 }

@@ -2,23 +2,17 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
 		internal bool activeSelfFlag = true, inScene, dontDestroyOnLoad;
-		int _layer;
 		string _tag = "Untagged";
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
-		public GameObject(string name, params Type[] components) : this(name, true) { foreach (var t in components) AddComponent(t); }
 		internal GameObject(string name, bool inScene)
 		{
 			base.SetName(name);
@@ -30,14 +24,12 @@ namespace UnityEngine
 
 		public Transform transform { get; internal set; }
 		public GameObject gameObject => this;
-		public int layer { get => _layer; set => _layer = value; }
+		public int layer { get; set; }
 		public string tag { get => _tag; set => _tag = string.IsNullOrEmpty(value) ? "Untagged" : value; }
 		public bool CompareTag(string tag) => _tag == tag;
 		public bool activeSelf => activeSelfFlag;
 		public bool activeInHierarchy => inScene && !destroyed && activeInTree;
 		internal bool activeInTree => activeSelfFlag && (transform.parentT == null || transform.parentT.gameObject.activeInTree);
-		public bool isStatic { get; set; }
-		public Scene scene => SceneManager.GetActiveScene();
 
 		public void SetActive(bool value)
 		{
@@ -63,8 +55,7 @@ namespace UnityEngine
 			if (type.IsDefined(typeof(DisallowMultipleComponent), true) && GetComponent(type) != null)
 			{ Debug.LogWarning($"Can't add component '{type.Name}' to {name} because such a component is already added to the game object!"); return null; }
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var rt in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (rt != null && GetComponent(rt) == null) AddComponent(rt);
+				if (GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.gameObject = this;
 			components.Add(c);
@@ -75,11 +66,8 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) { foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c; return null; }
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-		public Component GetComponent(string type) { foreach (var c in components) if (!c.destroyed && c.GetType().Name == type) return c; return null; }
-		public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
 		public Component[] GetComponents(Type type) => components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
 		public T[] GetComponents<T>() => components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray();
-		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
 		public Component GetComponentInChildren(Type type, bool includeInactive = false)
 		{
@@ -101,11 +89,8 @@ namespace UnityEngine
 			foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) into.Add(c);
 			foreach (var child in transform.children.ToArray()) child.gameObject.CollectInChildren(type, includeInactive, into);
 		}
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { var l = new List<Component>(); CollectInChildren(type, includeInactive, l); return l.ToArray(); }
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { var l = new List<Component>(); CollectInChildren(typeof(T), includeInactive, l); return l.Cast<T>().ToArray(); }
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-		public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
 
 		public Component GetComponentInParent(Type type, bool includeInactive = false)
 		{
@@ -118,31 +103,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T), false);
-		public T GetComponentInParent<T>(bool includeInactive) => (T)(object)GetComponentInParent(typeof(T), includeInactive);
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			var l = new List<T>();
-			for (var t = transform; t != null; t = t.parentT)
-				if (includeInactive || t.gameObject.activeInTree) l.AddRange(t.gameObject.GetComponents<T>());
-			return l.ToArray();
-		}
-
-		// Messages
-		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			bool any = false;
-			foreach (var c in components.ToArray())
-				if (!c.destroyed && c is MonoBehaviour mb && EngineCore.SendWithValue(mb, methodName, value)) any = true;
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError($"SendMessage {methodName} has no receiver!");
-		}
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-			foreach (var child in transform.children.ToArray()) child.gameObject.BroadcastMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
 
 		// Find among active scene objects: by name, or by path from a root ("/Root/Child").
 		public static GameObject Find(string name)
@@ -162,12 +122,7 @@ namespace UnityEngine
 			foreach (var go in EngineCore.LiveObjects()) if (go.activeInHierarchy && go.name == name) return go;
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-		public static GameObject FindGameObjectWithTag(string tag) { foreach (var go in EngineCore.LiveObjects()) if (go.activeInHierarchy && go._tag == tag) return go; return null; }
-		public static GameObject[] FindGameObjectsWithTag(string tag) => EngineCore.LiveObjects().Where(go => go.activeInHierarchy && go._tag == tag).ToArray();
 	}
 
 	public class MissingReferenceException : Exception { public MissingReferenceException(string message) : base(message) { } }
-	public class UnassignedReferenceException : Exception { public UnassignedReferenceException(string message) : base(message) { } }
-	public class MissingComponentException : Exception { public MissingComponentException(string message) : base(message) { } }
 }

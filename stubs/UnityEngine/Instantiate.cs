@@ -50,10 +50,10 @@ namespace UnityEngine
 
 		GameObject CloneTree(GameObject src)
 		{
-			var go = new GameObject(src.name, false) { layer = src.layer, tag = src.tag, isStatic = src.isStatic };
+			var go = new GameObject(src.name, false) { layer = src.layer, tag = src.tag };
 			go.activeSelfFlag = src.activeSelfFlag;
 			map[src] = go;
-			if (src.transform is RectTransform srt) go.transform.ReplaceWith((RectTransform)CreateInstance(srt.GetType()));
+			if (src.transform is RectTransform srt) CopyFields(srt, go.transform.ReplaceWith((RectTransform)CreateInstance(srt.GetType())), srt.GetType());
 			Transform t = go.transform, s = src.transform;
 			t.lp = s.lp; t.lr = s.lr; t.ls = s.ls;
 			map[s] = t;

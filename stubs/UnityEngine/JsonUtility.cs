@@ -67,7 +67,6 @@ namespace UnityEngine
 			FromJsonOverwrite(json, ref obj);
 			return obj;
 		}
-		public static void FromJsonOverwrite(string json, object objectToOverwrite) => FromJsonOverwrite(json, ref objectToOverwrite);
 		static void FromJsonOverwrite(string json, ref object obj)
 		{
 			using var doc = JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true });
@@ -102,7 +101,7 @@ namespace UnityEngine
 				return l;
 			}
 			if (e.ValueKind != JsonValueKind.Object) return current;
-			return Fill(current ?? Activator.CreateInstance(t, true), e);
+			return Fill(current ?? (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t)), e);
 		}
 	}
 }

@@ -13,8 +13,6 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 		internal static void Reset() => cache.Clear();
-
-		public static Object Load(string path) => Load(path, typeof(Object));
 		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 		public static Object Load(string path, Type systemTypeInstance)
 		{
@@ -32,28 +30,6 @@ namespace UnityEngine
 			if (obj is GameObject go && typeof(Component).IsAssignableFrom(systemTypeInstance)) return go.GetComponent(systemTypeInstance);
 			return null;
 		}
-		public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-		public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-		public static Object[] LoadAll(string path, Type systemTypeInstance)
-		{
-			path = path.Replace('\\', '/').Trim('/');
-			var names = new SortedSet<string>(StringComparer.Ordinal);
-			foreach (var root in EngineHost.ResourcePaths)
-			{
-				var dir = Resolve(root, path);
-				if (dir == null || !Directory.Exists(dir)) continue;
-				foreach (var f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
-				{
-					var ext = Path.GetExtension(f).ToLowerInvariant();
-					if (ext != ".json" && ext != ".txt" && ext != ".bytes") continue;
-					var rel = Path.GetRelativePath(dir, f).Replace('\\', '/');
-					names.Add((path.Length > 0 ? path + "/" : "") + rel.Substring(0, rel.Length - ext.Length));
-				}
-			}
-			return names.Select(n => Load(n, systemTypeInstance)).Where(o => o != null).ToArray();
-		}
-		public static void UnloadAsset(Object assetToUnload) { }
-		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
 
 		// Finds <root>/<path> (file or folder), matching names case-insensitively as Unity does.
 		static string Resolve(string root, string path)
@@ -228,7 +204,6 @@ namespace UnityEngine
 			catch (Exception ex) when (!(ex is InvalidDataException)) { throw Error($"'{name}': cannot read {e} as {type.Name} ({ex.Message})"); }
 			if (type == typeof(Vector2)) { var f = Floats(e, name); return new Vector2(f[0], f[1]); }
 			if (type == typeof(Vector3)) { var f = Floats(e, name); return new Vector3(f[0], f[1], f.Length > 2 ? f[2] : 0f); }
-			if (type == typeof(Vector4)) { var f = Floats(e, name); return new Vector4(f[0], f[1], f.Length > 2 ? f[2] : 0f, f.Length > 3 ? f[3] : 0f); }
 			if (type == typeof(Quaternion)) { var f = Floats(e, name); return f.Length == 4 ? new Quaternion(f[0], f[1], f[2], f[3]) : Quaternion.Euler(f[0], f[1], f.Length > 2 ? f[2] : 0f); }
 			if (type == typeof(Rect)) { var f = Floats(e, name); return new Rect(f[0], f[1], f[2], f[3]); }
 			if (type == typeof(Color) || type == typeof(Color32))

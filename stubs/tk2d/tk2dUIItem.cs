@@ -16,6 +16,12 @@ public class tk2dUIItem : MonoBehaviour
 		try { if (OnClick != null) OnClick(); }
 		catch (Exception e) { Debug.LogException(e); }
 	}
+
+	// A press on the item (drags start here), and its release wherever the pointer then is.
+	public event Action OnDown, OnRelease;
+	internal void Pressed() { if (isActiveAndEnabled) Raise(OnDown); }
+	internal void Released() { Raise(OnRelease); }
+	static void Raise(Action a) { try { if (a != null) a(); } catch (Exception e) { Debug.LogException(e); } }
 }
 
 /// <summary>Base of tk2d's UI controls: the item that drives the control.</summary>
