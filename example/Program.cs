@@ -22,6 +22,8 @@ public static class Program
 		new GameObject("GameManager").AddComponent<GameManager>();
 		new GameObject("Player").AddComponent<Player>();
 		new GameObject("GFAudioManager").AddComponent<GFAudioManager>();
+		new GameObject("CoreGameTutorial").AddComponent<CoreGameTutorial>();
+		new GameObject("TutorialManager").AddComponent<TutorialManager>();
 		EngineHost.LoadScene("City");
 		EngineHost.Frame();
 		Console.WriteLine("City objects: NPC, PathNode, Shop, Gate, Balloon, Character, Mailbox, Parcel_1, Parcel_2; spawn point of the NPC: " + spawnGroup.GetSpawnPointForNPCEntity(GameObject.Find("NPC").GetComponent<CityEntityNPC>()).name);
@@ -113,6 +115,9 @@ public static class Program
 		Console.WriteLine("  coins " + Player.instance.currency + " | missions: " + string.Join(", ", Player.instance.activeMissions.ConvertAll(m => m.uid + " (" + m.progress + (m.completed ? ", completed" : "") + ")"))
 			+ " | mailbox glint " + (GameObject.Find("Mailbox").transform.Find("Glint").gameObject.activeSelf ? "on" : "off") + " | " + QuestItemStatus("Parcel_1") + ", " + QuestItemStatus("Parcel_2")
 			+ (popup != null ? " | popup: " + popup.headerText.text + ", " + popup.amountText.text + ", confirm " + (popup.transform.Find("ConfirmButton").GetComponent<tk2dUIItem>().enabled ? "enabled" : "disabled") : ""));
+		PopUpBubble tutorialBubble = UnityEngine.Object.FindObjectOfType<PopUpBubble>();
+		Console.WriteLine("  title screen " + (TitleScreenController.instance.titleScreenActive ? "up (tap StartButton)" : "closed")
+			+ (tutorialBubble != null && tutorialBubble.IsShowing ? " | tutorial bubble: " + tutorialBubble.GetComponentInChildren<TMPro.TextMeshPro>().text : ""));
 		DailyMissionData daily = DailyMissionManager.instance.currentDailyMission;
 		DailyMissionGUI panel = UnityEngine.Object.FindObjectOfType<DailyMissionGUI>();
 		Console.WriteLine("  daily mission: " + (daily != null ? daily.description : "none") + (panel != null ? " | panel: " + panel.timerText.text : "")
@@ -199,22 +204,13 @@ public static class Program
 		balloonGO.AddComponent<tk2dUIItem>().OnClick += balloon.Pop;
 		balloonGO.SetActive(true);
 
-		// The missions' objects: the mailbox, two quest items of the Find mission, the manager that moves
-		// missions along, the GUI camera (popups sit at its middle anchor) and, under that camera, the GUI's mission flag
-		// icon (a collected quest item finds the camera from the icon, GetComponentInParent<Camera>, and flies to it).
+		// The missions' objects: the mailbox, two quest items of the Find mission, the manager that moves missions along.
+		// The GUI: its camera (popups sit at its middle anchor) and, under it, the HUD (the mission flag icon, where a
+		// collected quest item flies; the tower button, the magnifying glass, the pause screen), the title screen and the reward panel.
 		Make("CommunicatorManager", 0f, 0f).AddComponent<CommunicatorManager>();
-		GameObject gui = Make("GUICamera", 5000f, 0f, null, false);
-		gui.transform.position = new Vector3(5000f, 0f, -1000f);
-		Camera guiCamera = gui.AddComponent<Camera>();
-		guiCamera.orthographic = true;
-		guiCamera.orthographicSize = 384f;
-		guiCamera.depth = 1f;
-		guiCamera.cullingMask = 1 << LayerMask.NameToLayer("UI");
-		Set(gui.AddComponent<GUICamera>(), "_anchorMiddleCenter", Make("AnchorMiddleCenter", 5000f, 0f, gui.transform).transform);
-		gui.SetActive(true);
-		GameObject gameUI = Make("GameUI", 5000f, 0f, gui.transform, false);
-		Set(gameUI.AddComponent<GameUI>(), "_missionFlagIcon", Make("MissionFlagIcon", 5400f, 300f, gameUI.transform).transform);
-		gameUI.SetActive(true);
+		Transform gui = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/GUI/CityGUI")).transform;
+		Set(city, "_pauseScreen", gui.Find("GameUI/PauseScreen").gameObject, "_titanTowerBtnObj", gui.Find("GameUI/TitanTowerButton").gameObject,
+			"_magnifyingGlassObj", gui.Find("GameUI/MagnifyingGlass").gameObject);
 		GameObject mailboxGO = Make("Mailbox", -2f, -4f, null, false);
 		mailboxGO.AddComponent<tk2dSprite>();
 		Animator mailboxAnimator = Animate(mailboxGO, "ShopBuilding_AnimIdle", 1f, true);

@@ -25,6 +25,7 @@ public class BattleController : MonoBehaviour
 	[SerializeField] private PauseScreen _pauseScreen;
 	[SerializeField] private tk2dCamera _playerBattleCamera;
 	[SerializeField] private tk2dCamera _enemyBattleCamera;
+	[SerializeField] private AccessoryBattleButton _playerAccessoryButton;
 	[SerializeField] private float _introTime = 1f;	// The fighters entering, before the battle runs.
 	[SerializeField] private float _swapTime = 1f;		// A fallen fighter leaving and the next entering.
 
@@ -35,6 +36,7 @@ public class BattleController : MonoBehaviour
 	public PauseScreen pauseScreen { get { return _pauseScreen; } }
 	public tk2dCamera playerBattleCamera { get { return _playerBattleCamera; } }
 	public tk2dCamera enemyBattleCamera { get { return _enemyBattleCamera; } }
+	public AccessoryBattleButton playerAccessoryButton { get { return _playerAccessoryButton; } }
 
 	public event Action WaitingStarted;
 	public event Action WaitingEnded;
@@ -95,6 +97,7 @@ public class BattleController : MonoBehaviour
 		}
 		_playerActionMeter.SetCharacter(playerParty[0]);
 		_enemyActionMeter.SetCharacter(enemyParty[0]);
+		_playerAccessoryButton.SetAccessory(battleConfig.equippedAccessoryUID);
 		battleStarted = true;
 
 		yield return new WaitForSeconds(_introTime);

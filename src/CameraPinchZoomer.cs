@@ -27,6 +27,7 @@ public class CameraPinchZoomer : MonoBehaviour
 
 	private bool panning;						// Whether a drag was under way last frame.
 	private Vector3 lastPanPosition;			// The drag's screen point last frame.
+	private float lastTapTime = float.NegativeInfinity;
 
 	private Camera _thisCamera;
 	public Camera thisCamera
@@ -38,8 +39,6 @@ public class CameraPinchZoomer : MonoBehaviour
 			return _thisCamera;
 		}
 	}
-
-	private float lastTapTime = float.NegativeInfinity;
 
 	void Start()
 	{
@@ -75,7 +74,8 @@ public class CameraPinchZoomer : MonoBehaviour
 			panning = false;
 		}
 
-		if(allowDoubleClickZoomIn && Input.GetMouseButtonDown(0))
+		// Only taps on the map count, not taps on tappable items.
+		if(allowDoubleClickZoomIn && Input.GetMouseButtonDown(0) && !CityController.IsOverUIItem(Input.mousePosition))
 		{
 			if(Time.unscaledTime - lastTapTime <= _doubleTapTime)
 			{

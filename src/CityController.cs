@@ -174,7 +174,7 @@ public class CityController : MonoBehaviour
 	/// <summary>
 	/// Whether a tappable item's collider lies under the screen point, seen from any camera.
 	/// </summary>
-	private bool IsOverUIItem(Vector3 screenPoint)
+	public static bool IsOverUIItem(Vector3 screenPoint)
 	{
 		Camera[] cameras = Camera.allCameras;
 		for(int i = 0; i < cameras.Length; ++i)

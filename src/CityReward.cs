@@ -41,7 +41,7 @@ public class CityReward : MonoBehaviour
 		rewardPanel.SetActive(true);
 	}
 
-	public void CloseRewards()
+	private void CloseRewards()
 	{
 		rewardPanel.SetActive(false);
 	}

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -10,11 +9,6 @@ public class PauseManager : MonoBehaviour
 	public static PauseManager instance;
 
 	public bool isEnabled = true;
-
-	/// <summary>
-	/// Raised with true when the game pauses and false when it resumes.
-	/// </summary>
-	public event Action<bool> PauseChanged;
 
 	public bool isPaused { get; private set; }
 
@@ -33,8 +27,6 @@ public class PauseManager : MonoBehaviour
 		isPaused = true;
 		timeScaleBeforePause = Time.timeScale;
 		Time.timeScale = 0f;
-		if(PauseChanged != null)
-			PauseChanged(true);
 	}
 
 	public void Resume()
@@ -44,7 +36,5 @@ public class PauseManager : MonoBehaviour
 
 		isPaused = false;
 		Time.timeScale = timeScaleBeforePause;
-		if(PauseChanged != null)
-			PauseChanged(false);
 	}
 }

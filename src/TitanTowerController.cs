@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// Runs the tower scene: its top menu and the pages it opens. ShowPage shows one page (a child
 /// GameObject named as the page) and hides the others; CurPage names the one showing. The toybox
-/// opens the player's figures in the character view, awards opens the achievement screen, exit
+/// opens the player's figures in the character view, accessories the accessory list (a tapped one
+/// shows in the accessories view), awards opens the achievement screen, exit
 /// goes back to the top menu, and from the top menu back to the city.
 /// </summary>
 public class TitanTowerController : MonoBehaviour

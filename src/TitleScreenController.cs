@@ -36,7 +36,7 @@ public class TitleScreenController : MonoBehaviour
 		startButton.OnClick -= CloseTitleScreen;
 	}
 
-	public void CloseTitleScreen()
+	private void CloseTitleScreen()
 	{
 		if(!titleScreenActive)
 			return;

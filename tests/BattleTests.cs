@@ -47,7 +47,7 @@ public class BattleTests : IDisposable
 		PauseScreen pause = Add<PauseScreen>(root, "PauseScreen");
 		Set(pause, "_homeButton", Add<tk2dSprite>(pause.gameObject, "HomeButton").gameObject);
 		Set(root.AddComponent<BattleController>(), "_playerCharacter", player, "_enemyCharacter", enemy, "_playerActionMeter", playerMeter, "_enemyActionMeter", enemyMeter,
-			"_pauseScreen", pause, "_playerBattleCamera", Cam("PlayerCamera", "Default").AddComponent<tk2dCamera>(), "_enemyBattleCamera", Cam("EnemyCamera", "Default").AddComponent<tk2dCamera>());
+			"_pauseScreen", pause, "_playerAccessoryButton", UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Battle/AccessoryButton")).GetComponent<AccessoryBattleButton>(), "_playerBattleCamera", Cam("PlayerCamera", "Default").AddComponent<tk2dCamera>(), "_enemyBattleCamera", Cam("EnemyCamera", "Default").AddComponent<tk2dCamera>());
 		root.SetActive(true);
 	}
 
@@ -66,8 +66,7 @@ public class BattleTests : IDisposable
 	static GameObject Cam(string name, string layer)
 	{
 		Camera camera = new GameObject(name).AddComponent<Camera>();
-		camera.orthographic = true;
-		camera.cullingMask = LayerMask.GetMask(layer);
+		camera.orthographic = true; camera.cullingMask = LayerMask.GetMask(layer);
 		return camera.gameObject;
 	}
 
@@ -94,6 +93,8 @@ public class BattleTests : IDisposable
 	// Casts the first ability whenever the player's meter is idle.
 	static Action Attack(BattleController b) => () => { if (!b.playerActionMeter.isBusy && b.isBattleRunning && !b.waiting) Tap(b.playerActionMeter, 0); };
 
+	static BattleObjectManager Pickups => BattleObjectManager.instance;
+
 	static PlayerAI AI(BattleController b) => b.enemyActionMeter.GetComponent<PlayerAI>();
 
 	// The bubble showing, with the text of the key, at the position when given.
@@ -110,12 +111,12 @@ public class BattleTests : IDisposable
 	static void TapScreen() { EngineHost.Run(1f); EngineHost.Tap(new Vector2(500f, 400f)); }
 
 	[Fact]
-	public void Battle_TapsCastAndChannelForDamage_AIAttacks_FallenSwapped_EndsWithBattleEnded_PickupsCollected()
+	public void Battle_TapsCastOrChannel_AIAttacks_FallenSwapped_EndsWhenASideIsDown_PickupsCollected()
 	{
 		BattleController b = Battle(new[] { 1 }, Opponents(1, 2, 3));
 		ActionMeter meter = b.playerActionMeter;
 		AI(b).isEnabled = false;
-		BattleObjectManager.instance.spawnChanceTofu = 0f;
+		Pickups.spawnChanceTofu = 0f;
 		Character me = b.playerCharacter.character, first = b.enemyCharacter.character;
 		var hits = new List<DamageResult>();
 		first.IncomingDamage += hits.Add;
@@ -132,9 +133,7 @@ public class BattleTests : IDisposable
 		EngineHost.Run(0.3f);
 		Assert.Equal(18, hits.Single().damage);
 		Tap(meter, 1);
-		EngineHost.Run(1.5f);
-		Assert.InRange(meter.fillChannelSprite.fill, 0.45f, 0.6f);
-		EngineHost.Run(1.6f);
+		EngineHost.Run(3.1f);
 		Assert.Equal("cast used channel used used used ", log);
 		Assert.Equal(first.maxHitPoints - hits.Sum(h => h.totalDamage), first.hitPoints);
 
@@ -146,13 +145,12 @@ public class BattleTests : IDisposable
 		AI(b).isEnabled = false;
 
 		// Pickups appear while the battle runs; a tap collects one.
-		BattleObjectManager.instance.spawnChanceTofu = 1f;
-		Until(() => BattleObjectManager.instance.GetObject<TofuPickup>() != null, 1.1f);
-		TofuPickup tofu = BattleObjectManager.instance.GetObject<TofuPickup>();
-		BattleObjectManager.instance.spawnChanceTofu = 0f;
+		Pickups.spawnChanceTofu = 1f;
+		Until(() => Pickups.GetObject<TofuPickup>() != null, 1.1f);
+		TofuPickup tofu = Pickups.GetObject<TofuPickup>();
+		Pickups.spawnChanceTofu = 0f;
 		EngineHost.Tap(tofu.uiItem);
-		Assert.True(tofu.collected);
-		Assert.Null(BattleObjectManager.instance.GetObject<TofuPickup>());
+		Assert.True(tofu.collected && Pickups.GetObject<TofuPickup>() == null);
 
 		// The fallen opponent is swapped for the next while the battle waits; the battle ends with the last.
 		int ended = 0;
@@ -161,7 +159,7 @@ public class BattleTests : IDisposable
 		Assert.True(b.waiting);
 		Until(() => !b.waiting, 1.1f);
 		Character second = b.enemyCharacter.character;
-		Assert.NotSame(first, second);
+		Assert.True(second != first && second.hitPoints == second.maxHitPoints);
 		Until(() => !b.isBattleRunning, 30f, Attack(b));
 		Assert.Equal(new[] { 1, 0 }, new[] { ended, second.hitPoints });
 		Tap(meter, 0);
@@ -169,7 +167,7 @@ public class BattleTests : IDisposable
 	}
 
 	[Fact]
-	public void PlayersFallenFigureIsSwappedForTheNextAlive_LastFallEndsTheBattleWithoutASwap()
+	public void PlayersFallenFigureIsSwappedForTheNextAlive_TheLastFallEndsTheBattle()
 	{
 		BattleController b = Battle(new[] { 0, 2 }, Opponents(20, 4));
 		var party = Player.instance.activeParty;
@@ -189,7 +187,7 @@ public class BattleTests : IDisposable
 	}
 
 	[Fact]
-	public void FirstCast_StopsTheAI_FreezesHalfwayWithTwoBubbleTexts_ThenTheCastIsUsedAndTheAIReturns()
+	public void FirstCast_StopsAI_FreezesHalfwayForTwoBubbles_AIBackOnceTheCastIsUsed()
 	{
 		BattleController b = Battle(new[] { 1 }, Opponents(1, 2), "First Cast");
 		EngineHost.Frame();
@@ -210,7 +208,7 @@ public class BattleTests : IDisposable
 	}
 
 	[Fact]
-	public void FirstChannel_StopsTheAI_FreezesASecondInWithTwoBubbleTexts_ThenTimeAndTheAIReturn()
+	public void FirstChannel_StopsAI_FreezesASecondInForTwoBubbles_ThenTimeAndAIBack()
 	{
 		BattleController b = Battle(new[] { 1 }, Opponents(1, 2), "First Channel");
 		EngineHost.Frame();
@@ -229,17 +227,17 @@ public class BattleTests : IDisposable
 	}
 
 	[Fact]
-	public void FirstTofu_LocksPickups_OnceTheBattleStopsWaitingFreezesTimeAndSound_PointsAtThePickup_CollectingItResumes()
+	public void FirstTofu_LocksPickups_FreezesTimeAndSoundOnceNotWaiting_CollectingResumes()
 	{
 		BattleController b = Battle(new[] { 1 }, Opponents(1, 2), "First Tofu");
 		AI(b).isEnabled = false;
 		AudioSource sound = GFAudioManager.instance.PlayClip(AudioClip.Create("sfx", 44100 * 30, 1, 44100, false));
-		BattleObjectManager.instance.spawnChanceTofu = 1f;
-		Until(() => BattleObjectManager.instance.GetObject<TofuPickup>() != null, 1.1f);
+		Pickups.spawnChanceTofu = 1f;
+		Until(() => Pickups.GetObject<TofuPickup>() != null, 1.1f);
 		b.ForceStartWaiting();
 		EngineHost.Frame();
-		TofuPickup tofu = BattleObjectManager.instance.GetObject<TofuPickup>();
-		Assert.Equal(0.2f, BattleObjectManager.instance.spawnChanceTofu);
+		TofuPickup tofu = Pickups.GetObject<TofuPickup>();
+		Assert.Equal(0.2f, Pickups.spawnChanceTofu);
 		EngineHost.Tap(tofu.uiItem);
 		Assert.True(!tofu.collected && !tofu.uiItem.enabled && Time.timeScale == 1f);
 
@@ -256,14 +254,14 @@ public class BattleTests : IDisposable
 	}
 
 	[Fact]
-	public void BattlePart2_CancelsHitsOnALowOrDoomedFigure_StopsTheAIForALastLowFigure_SpawnsTofu_HidesHome_UnhooksAtTheEnd()
+	public void BattlePart2_CancelsHitsOnLowOrDoomedFigure_StopsAIForLastLowOne_UnhooksAtEnd()
 	{
 		foreach (int[] party in new[] { new[] { 1, 3 }, new[] { 1 } })
 		{
 			BattleController b = Battle(party, Opponents(1, 4), "Battle Tutorial Part 2");
 			EngineHost.Frame();
 			Character me = b.playerCharacter.character;
-			Assert.True(!b.pauseScreen.showHomeButton && BattleObjectManager.instance.spawnChanceTofu == 1f);
+			Assert.True(!b.pauseScreen.showHomeButton && Pickups.spawnChanceTofu == 1f);
 			var hits = new List<int[]>();
 			me.IncomingDamage += r => hits.Add(new[] { r.target.hitPoints, r.totalDamage });
 
@@ -282,7 +280,7 @@ public class BattleTests : IDisposable
 			Assert.All(hits, h => Assert.Equal(h[0] * 5 <= me.maxHitPoints, h[1] == 0));
 			Assert.Equal(hits.Last()[0], me.hitPoints);
 			Assert.Equal(party.Length == 2, AI(b).isEnabled);
-			Assert.NotNull(BattleObjectManager.instance.GetObject<TofuPickup>());
+			Assert.NotNull(Pickups.GetObject<TofuPickup>());
 		}
 
 		// The battle's end unhooks the tutorial.

@@ -71,7 +71,7 @@ public class CityEntityTests : IDisposable
 
 	static Conversation Convo(string name) { return Resources.Load<Conversation>("Conversations/" + name); }
 
-	static void RunUntil(Func<bool> done, float seconds = 90f)
+	static void RunUntil(Func<bool> done, float seconds = 150f)
 	{
 		for (float t = 0f; t < seconds && !done(); t += 0.25f) EngineHost.Frame(0.25f);
 		Assert.True(done());

@@ -172,7 +172,8 @@ public class TutorialTests : IDisposable
 		}
 	}
 
-	// A tutorial of the test: its steps by name, recording the indices it plays; each step waits for a tap.
+	// A tutorial of the test: its steps by name (here those of the accessory tutorials' two forms), recording the
+	// indices it plays (and -1 for CleanUp); each step waits for a tap.
 	class Steps : Tutorial
 	{
 		public List<int> played = new List<int>();
@@ -203,10 +204,10 @@ public class TutorialTests : IDisposable
 		Assert.Equal(new[] { 0, 1, 3, -1 }, four.played);
 		Assert.True(CoreGameTutorial.IsTutorialStepComplete(CoreGameTutorial.Step.AccessoryBattleUseAt100));
 
-		// A new start with the same save plays neither.
+		// After a new start with the same save, the single form of a step the four-step form played does not play.
 		UnityEngine.Object.Destroy(manager.gameObject);
 		EngineHost.Frame();
-		var again = Steps.Of("Accessory Battle How to Charge");
+		var again = Steps.Of("Accessory Battle Use At 100%");
 		EngineHost.SetField(new GameObject("TutorialManager").AddComponent<TutorialManager>(), "_tutorials", new List<Tutorial> { again });
 		EngineHost.Run(0.5f);
 		Assert.Empty(again.played);

@@ -33,7 +33,7 @@ namespace UnityEngine
 		public bool loop { get; internal set; }
 		public bool IsName(string name) => name == m_Name || name == "Base Layer." + m_Name;
 	}
-	public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+	public enum AnimatorUpdateMode { Normal, UnscaledTime }
 
 	public class Animator : Behaviour, IEngineTick
 	{

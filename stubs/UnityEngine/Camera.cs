@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: Camera (orthographic and perspective projection against the screen size, and their inverses).
-using System;
 using System.Linq;
 
 namespace UnityEngine
@@ -69,6 +68,5 @@ namespace UnityEngine
 		public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
 		public Vector3 origin => m_Origin;
 		public Vector3 direction => m_Direction;
-		public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
 	}
 }

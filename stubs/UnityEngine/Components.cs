@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: Component, Behaviour, MonoBehaviour, ScriptableObject and the built-in components (renderers, colliders, text).
 using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -67,7 +66,6 @@ namespace UnityEngine
 		{
 			if (onEnabled) { onEnabled = false; EngineCore.Send(this, "OnDisable"); }
 			EngineCore.StopCoroutines(this, null);
-			EngineCore.CancelInvokes(this, null);
 			if (awoken) EngineCore.Send(this, "OnDestroy");
 		}
 
@@ -107,20 +105,12 @@ namespace UnityEngine
 		public virtual Bounds bounds => EngineCore.WorldBounds(transform, localBounds.center, localBounds.size);
 	}
 	public class MeshRenderer : Renderer { }
-	public class TextAsset : Object
-	{
-		public TextAsset() { }
-		public TextAsset(string text) { this.text = text; }
-		public string text { get; internal set; } = "";
-		public override string ToString() => text;
-	}
 
 	// Colliders: enabled, shape and world bounds (there is no physics simulation).
 	public class Collider : Component
 	{
 		[SerializeField] bool m_Enabled = true;
 		public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-		public bool isTrigger { get; set; }
 		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 	}
 	public class BoxCollider : Collider
@@ -129,16 +119,15 @@ namespace UnityEngine
 		public Vector3 size { get; set; } = Vector3.one;
 		public override Bounds bounds => EngineCore.WorldBounds(transform, center, size);
 	}
-	public class Collider2D : Behaviour
-	{
-		public Vector2 offset { get; set; }
-		public virtual Bounds bounds => new Bounds(transform.TransformPoint(offset), Vector3.zero);
-		public bool OverlapPoint(Vector2 point) { var b = bounds; return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y; }
-	}
+	public class Collider2D : Behaviour { }
 	public class BoxCollider2D : Collider2D
 	{
 		public Vector2 size { get; set; } = Vector2.one;
-		public override Bounds bounds => EngineCore.WorldBounds(transform, offset, new Vector3(size.x, size.y, 0f));
+		public bool OverlapPoint(Vector2 point)
+		{
+			var b = EngineCore.WorldBounds(transform, Vector3.zero, new Vector3(size.x, size.y, 0f));
+			return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y;
+		}
 	}
 	public class TextMesh : Component
 	{

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the player loop (object registry, messages, lifecycle, frames, coroutines, Invoke, deferred Destroy, visibility).
+// Stand-in for the Unity engine: the player loop (object registry, messages, lifecycle, frames, coroutines, deferred Destroy, visibility).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,7 +14,6 @@ namespace UnityEngine
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Component> components = new List<Component>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		static readonly List<(MonoBehaviour owner, string method, float due, float repeat)> invokes = new List<(MonoBehaviour, string, float, float)>();
 		static readonly List<(Object obj, float due)> destroyQueue = new List<(Object, float)>();
 		internal static int building;   // > 0 while Instantiate / Resources build objects: no messages yet
 		internal static bool inFrame;
@@ -65,7 +64,7 @@ namespace UnityEngine
 			if (r is IEnumerator e && target is MonoBehaviour mb && !mb.destroyed) StartCoroutine(mb, e, null);
 			return true;
 		}
-		// SendMessage / animation events: a method with one parameter that accepts value, or with none.
+		// Animation events: a method with one parameter that accepts value, or (unless valueRequired) with none.
 		internal static bool SendWithValue(MonoBehaviour mb, string name, object value, bool valueRequired = false)
 		{
 			var m1 = FindMessage(mb.GetType(), name, 1);
@@ -143,7 +142,7 @@ namespace UnityEngine
 				Debug.LogError($"Coroutine couldn't be started because the the game object '{owner.name}' is inactive!");
 				return null;
 			}
-			var co = new Coroutine { owner = owner, root = routine, methodName = methodName };
+			var co = new Coroutine { owner = owner, methodName = methodName };
 			co.stack.Push(routine);
 			coroutines.Add(co);
 			Step(co);
@@ -206,21 +205,6 @@ namespace UnityEngine
 				Step(co);
 			}
 		}
-		internal static void CancelInvokes(MonoBehaviour mb, string method) => invokes.RemoveAll(i => i.owner == (object)mb && (method == null || i.method == method));
-		static void RunInvokes()
-		{
-			foreach (var inv in invokes.ToArray())
-			{
-				if (inv.due > Time.time) continue;
-				int idx = invokes.IndexOf(inv);
-				if (idx < 0) continue;
-				if (inv.owner.destroyed) { invokes.RemoveAt(idx); continue; }
-				if (inv.repeat > 0f) invokes[idx] = (inv.owner, inv.method, inv.due + inv.repeat, inv.repeat); else invokes.RemoveAt(idx);
-				var m = FindMessage(inv.owner.GetType(), inv.method, 0);
-				if (m == null) Debug.LogError($"Trying to Invoke method: {inv.owner.GetType().Name}.{inv.method} couldn't be called.");
-				else Invoke(inv.owner, m, null);
-			}
-		}
 
 		// One frame of the player loop.
 		internal static void Frame(float dt)
@@ -237,8 +221,6 @@ namespace UnityEngine
 					if (c is MonoBehaviour mb && !mb.started && mb.isActiveAndEnabled) { mb.started = true; Send(mb, "Start"); }
 				foreach (var c in snapshot)
 					if (c is MonoBehaviour mb && mb.started && mb.isActiveAndEnabled) Send(mb, "Update");
-				EngineHost.RaiseFrameUpdate();
-				RunInvokes();
 				StepCoroutines(false);
 				foreach (var c in components.ToArray())
 					if (c is IEngineTick t && !c.destroyed && c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled)) t.EngineTick();
@@ -280,7 +262,7 @@ namespace UnityEngine
 			// Objects made by OnDisable/OnDestroy during the teardown (a lazy singleton) are destroyed too.
 			for (int pass = 0; pass < 10 && objects.Exists(go => !go.destroyed && go.transform.parentT == null); pass++)
 				foreach (var go in objects.ToArray()) if (!go.destroyed && go.transform.parentT == null) DestroyNow(go);
-			objects.Clear(); components.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
+			objects.Clear(); components.Clear(); coroutines.Clear(); destroyQueue.Clear();
 		}
 
 		internal static void Quit()

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using UnityEngine.SceneManagement;
 
@@ -17,10 +16,9 @@ namespace UnityEngine
 		// Exceptions thrown by game code inside messages, coroutines and events (the engine logs them and goes on, as Unity does).
 		public static List<Exception> Exceptions { get; } = new List<Exception>();
 
-		// Hooks for the other stand-ins (tk2d, DOTween...): input handling at the start of a frame, updates after Update, cleanup on Reset.
-		internal static event Action FrameInput, FrameUpdate, OnReset;
+		// Hooks for the other stand-ins (tk2d, Localization): input handling at the start of a frame, cleanup on Reset.
+		internal static event Action FrameInput, OnReset;
 		internal static void RaiseFrameInput() => FrameInput?.Invoke();
-		internal static void RaiseFrameUpdate() => FrameUpdate?.Invoke();
 
 		static EngineHost() { DefaultPaths(); }
 		static void DefaultPaths() { ResourcePaths.Clear(); ResourcePaths.Add(Path.Combine(AppContext.BaseDirectory, "Resources")); }
@@ -68,15 +66,20 @@ namespace UnityEngine
 		// Sets a (private, serialized) field the way a scene would; walks base classes; also auto-property backing fields and setters.
 		public static void SetField(object target, string fieldName, object value)
 		{
+			if (!SetMember(target, fieldName, t => Convert(value, t))) throw new MissingFieldException(target.GetType().Name, fieldName);
+		}
+		// (Also used by Resources' prefab fields.) convert turns the value into the member's type.
+		internal static bool SetMember(object target, string name, Func<Type, object> convert)
+		{
+			const BindingFlags bf = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 			for (var t = target.GetType(); t != null; t = t.BaseType)
 			{
-				var f = t.GetField(fieldName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-					?? t.GetField("<" + fieldName + ">k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) { f.SetValue(target, Convert(value, f.FieldType)); return; }
-				var p = t.GetProperty(fieldName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (p != null && p.CanWrite) { p.SetValue(target, Convert(value, p.PropertyType)); return; }
+				var f = t.GetField(name, bf) ?? t.GetField("<" + name + ">k__BackingField", bf);
+				if (f != null) { f.SetValue(target, convert(f.FieldType)); return true; }
+				var p = t.GetProperty(name, bf);
+				if (p != null && p.CanWrite) { p.SetValue(target, convert(p.PropertyType)); return true; }
 			}
-			throw new MissingFieldException(target.GetType().Name, fieldName);
+			return false;
 		}
 		static object Convert(object value, Type type)
 		{
@@ -93,7 +96,7 @@ namespace UnityEngine
 			return System.Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
-		// Scenes are built in code: SceneManager.LoadScene(name) destroys what is not DontDestroyOnLoad, then runs the builder.
+		// Scenes are built in code: SceneManager.LoadSceneAsync(name) destroys what is not DontDestroyOnLoad, then runs the builder.
 		public static void RegisterScene(string name, Action build) => SceneManager.builders[name] = build;
 		// Loads a registered scene now (between frames).
 		public static void LoadScene(string name) => SceneManager.LoadNow(name);

@@ -75,7 +75,7 @@ namespace UnityEngine
 			return go;
 		}
 
-		static object CreateInstance(Type t)
+		internal static object CreateInstance(Type t)
 		{
 			try { return Activator.CreateInstance(t, true); }
 			catch (MissingMethodException) { return RuntimeHelpers.GetUninitializedObject(t); }

@@ -20,12 +20,11 @@ namespace UnityEngine
 			return cache[type] = Cloner.CopyableFields(type).Where(f => f.IsPublic || f.IsDefined(typeof(SerializeField), false)).ToArray();
 		}
 
-		public static string ToJson(object obj) => ToJson(obj, false);
-		public static string ToJson(object obj, bool prettyPrint)
+		public static string ToJson(object obj)
 		{
 			if (obj == null) return "";
 			var ms = new MemoryStream();
-			using (var w = new Utf8JsonWriter(ms, new JsonWriterOptions { Indented = prettyPrint, Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
+			using (var w = new Utf8JsonWriter(ms, new JsonWriterOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
 				WriteObject(w, obj, obj.GetType(), 0);
 			return Encoding.UTF8.GetString(ms.ToArray());
 		}
@@ -58,19 +57,12 @@ namespace UnityEngine
 			WriteObject(w, v, t, depth);
 		}
 
-		public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-		public static object FromJson(string json, Type type)
+		public static T FromJson<T>(string json)
 		{
-			if (string.IsNullOrEmpty(json)) return null;
-			if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
-			var obj = Activator.CreateInstance(type, true);
-			FromJsonOverwrite(json, ref obj);
-			return obj;
-		}
-		static void FromJsonOverwrite(string json, ref object obj)
-		{
+			if (string.IsNullOrEmpty(json)) return default;
+			if (typeof(Object).IsAssignableFrom(typeof(T))) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + typeof(T).Name + ".'");
 			using var doc = JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true });
-			obj = Fill(obj, doc.RootElement);
+			return (T)Fill(Activator.CreateInstance(typeof(T), true), doc.RootElement);
 		}
 		static object Fill(object obj, JsonElement el)
 		{

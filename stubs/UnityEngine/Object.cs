@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Object, the base of everything the engine owns (null-when-destroyed, Instantiate, Destroy, Find).
 using System;
-using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine

@@ -1,10 +1,9 @@
-// Stand-in for the Unity engine: Resources, reading Resources/<path>.json (a data asset's fields, or a prefab tree) and .txt files (TextAsset).
+// Stand-in for the Unity engine: Resources, reading Resources/<path>.json (a data asset's fields, or a prefab tree).
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -18,13 +17,11 @@ namespace UnityEngine
 		{
 			if (string.IsNullOrEmpty(path)) return null;
 			path = path.Replace('\\', '/').Trim('/');
-			bool text = systemTypeInstance == typeof(TextAsset);
-			string key = text ? path + "|text" : path;
-			if (!cache.TryGetValue(key, out var obj) || Object.IsNull(obj))
+			if (!cache.TryGetValue(path, out var obj) || Object.IsNull(obj))
 			{
-				obj = LoadFile(path, systemTypeInstance, text);
+				obj = LoadFile(path, systemTypeInstance);
 				if (obj == null) return null;
-				cache[key] = obj;
+				cache[path] = obj;
 			}
 			if (systemTypeInstance.IsInstanceOfType(obj)) return obj;
 			if (obj is GameObject go && typeof(Component).IsAssignableFrom(systemTypeInstance)) return go.GetComponent(systemTypeInstance);
@@ -47,17 +44,10 @@ namespace UnityEngine
 			}
 			return cur;
 		}
-		static Object LoadFile(string path, Type type, bool asText)
+		static Object LoadFile(string path, Type type)
 		{
 			foreach (var root in EngineHost.ResourcePaths)
-			{
-				string file;
-				if ((file = Resolve(root, path + ".json")) != null && File.Exists(file))
-					return asText ? new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) } : new AssetReader(path).Read(File.ReadAllText(file), type);
-				foreach (var ext in new[] { ".txt", ".bytes" })
-					if ((file = Resolve(root, path + ext)) != null && File.Exists(file))
-						return new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
-			}
+				if (Resolve(root, path + ".json") is string file && File.Exists(file)) return new AssetReader(path).Read(File.ReadAllText(file), type);
 			return null;
 		}
 	}
@@ -95,16 +85,11 @@ namespace UnityEngine
 		Object ReadAsset(JsonElement el, Type t, string defaultName)
 		{
 			if (typeof(Component).IsAssignableFrom(t) || t == typeof(GameObject)) throw Error($"inline '{t.Name}' must be a prefab reference");
-			var obj = (Object)CreateInstance(t);
+			var obj = (Object)Cloner.CreateInstance(t);
 			obj.name = el.TryGetProperty("name", out var n) ? n.GetString() : defaultName;
 			if (el.TryGetProperty("fields", out var fields)) SetMembers(obj, fields);
 			if (obj is ScriptableObject) { EngineCore.Send(obj, "Awake"); EngineCore.Send(obj, "OnEnable"); }
 			return obj;
-		}
-		static object CreateInstance(Type t)
-		{
-			try { return Activator.CreateInstance(t, true); }
-			catch (MissingMethodException) { return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t); }
 		}
 
 		GameObject BuildNode(JsonElement el, Transform parent, string defaultName)
@@ -117,11 +102,9 @@ namespace UnityEngine
 				if (layer < 0) throw Error($"unknown layer {l}");
 				go.layer = layer;
 			}
-			if (el.TryGetProperty("tag", out var tag)) go.tag = tag.GetString();
 			var t = go.transform;
-			if (el.TryGetProperty("position", out var p) || el.TryGetProperty("localPosition", out p)) t.lp = (Vector3)Convert(p, typeof(Vector3), "position");
+			if (el.TryGetProperty("position", out var p)) t.lp = (Vector3)Convert(p, typeof(Vector3), "position");
 			if (el.TryGetProperty("localScale", out var s)) t.ls = (Vector3)Convert(s, typeof(Vector3), "localScale");
-			if (el.TryGetProperty("rotation", out var r) || el.TryGetProperty("eulerAngles", out r) || el.TryGetProperty("localEulerAngles", out r)) t.lr = (Quaternion)Convert(r, typeof(Quaternion), "rotation");
 			if (parent != null) { t.parentT = parent; parent.children.Add(t); }
 			if (el.TryGetProperty("components", out var comps))
 				foreach (var ce in comps.EnumerateArray())
@@ -169,22 +152,12 @@ namespace UnityEngine
 		}
 		void SetMember(object target, string name, JsonElement value)
 		{
-			const BindingFlags bf = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-			for (var t = target.GetType(); t != null; t = t.BaseType)
-			{
-				var f = t.GetField(name, bf) ?? t.GetField("<" + name + ">k__BackingField", bf);
-				if (f != null) { f.SetValue(target, Convert(value, f.FieldType, name)); return; }
-				var pr = t.GetProperty(name, bf);
-				if (pr != null && pr.CanWrite) { pr.SetValue(target, Convert(value, pr.PropertyType, name)); return; }
-			}
-			throw Error($"'{target.GetType().Name}' has no field '{name}'");
+			if (!EngineHost.SetMember(target, name, t => Convert(value, t, name))) throw Error($"'{target.GetType().Name}' has no field '{name}'");
 		}
 
-		float F(JsonElement e) => e.ValueKind == JsonValueKind.String ? float.Parse(e.GetString(), System.Globalization.CultureInfo.InvariantCulture) : (float)e.GetDouble();
 		float[] Floats(JsonElement e, string name)
 		{
-			if (e.ValueKind == JsonValueKind.Array) return e.EnumerateArray().Select(F).ToArray();
-			if (e.ValueKind == JsonValueKind.Object) return new[] { "x", "y", "z", "w" }.TakeWhile(k => e.TryGetProperty(k, out _)).Select(k => F(e.GetProperty(k))).ToArray();
+			if (e.ValueKind == JsonValueKind.Array) return e.EnumerateArray().Select(x => (float)x.GetDouble()).ToArray();
 			throw Error($"'{name}': expected an array of numbers, got {e}");
 		}
 
@@ -204,18 +177,10 @@ namespace UnityEngine
 			catch (Exception ex) when (!(ex is InvalidDataException)) { throw Error($"'{name}': cannot read {e} as {type.Name} ({ex.Message})"); }
 			if (type == typeof(Vector2)) { var f = Floats(e, name); return new Vector2(f[0], f[1]); }
 			if (type == typeof(Vector3)) { var f = Floats(e, name); return new Vector3(f[0], f[1], f.Length > 2 ? f[2] : 0f); }
-			if (type == typeof(Quaternion)) { var f = Floats(e, name); return f.Length == 4 ? new Quaternion(f[0], f[1], f[2], f[3]) : Quaternion.Euler(f[0], f[1], f.Length > 2 ? f[2] : 0f); }
-			if (type == typeof(Rect)) { var f = Floats(e, name); return new Rect(f[0], f[1], f[2], f[3]); }
 			if (type == typeof(Color) || type == typeof(Color32))
 			{
-				Color c;
-				if (e.ValueKind == JsonValueKind.String)
-				{
-					var h = e.GetString().TrimStart('#');
-					Func<int, float> b = i => System.Convert.ToInt32(h.Substring(i, 2), 16) / 255f;
-					c = new Color(b(0), b(2), b(4), h.Length >= 8 ? b(6) : 1f);
-				}
-				else { var f = Floats(e, name); c = new Color(f[0], f[1], f[2], f.Length > 3 ? f[3] : 1f); }
+				var f = Floats(e, name);
+				var c = new Color(f[0], f[1], f[2], f.Length > 3 ? f[3] : 1f);
 				return type == typeof(Color32) ? (object)(Color32)c : c;
 			}
 			if (type.IsArray)
@@ -234,7 +199,7 @@ namespace UnityEngine
 			}
 			if (typeof(Object).IsAssignableFrom(type)) return ReadObjectRef(e, type, name);
 			if (e.ValueKind != JsonValueKind.Object) throw Error($"'{name}': expected an object for {type.Name}, got {e}");
-			object obj = CreateInstance(type);
+			object obj = Cloner.CreateInstance(type);
 			SetMembers(obj, e);
 			return obj;
 		}

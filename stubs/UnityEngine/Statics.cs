@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -150,16 +149,24 @@ namespace UnityEngine
 		public static bool HasKey(string key) => Prefs.ContainsKey(key);
 		public static void Save()
 		{
-			if (prefs == null || Application.persistentDataPath == null) return;
+			if (prefs == null) return;
 			Directory.CreateDirectory(Application.persistentDataPath);
-			File.WriteAllText(FilePath, JsonSerializer.Serialize(prefs.ToDictionary(k => k.Key, k => k.Value is float f ? (object)new FloatBox(f) : k.Value), new JsonSerializerOptions { WriteIndented = true, Converters = { new FloatBoxConverter() } }));
-		}
-		sealed class FloatBox { public readonly float v; public FloatBox(float v) { this.v = v; } }
-		sealed class FloatBoxConverter : System.Text.Json.Serialization.JsonConverter<FloatBox>
-		{
-			public override FloatBox Read(ref Utf8JsonReader r, Type t, JsonSerializerOptions o) => new FloatBox((float)r.GetDouble());
-			// Floats always carry a decimal point, so they read back as floats, not ints.
-			public override void Write(Utf8JsonWriter w, FloatBox f, JsonSerializerOptions o) { var s = f.v.ToString("R", System.Globalization.CultureInfo.InvariantCulture); w.WriteRawValue(s.Contains('.') || s.Contains('E') ? s : s + ".0"); }
+			using var file = File.Create(FilePath);
+			using var w = new Utf8JsonWriter(file, new JsonWriterOptions { Indented = true });
+			w.WriteStartObject();
+			foreach (var kv in prefs)
+			{
+				w.WritePropertyName(kv.Key);
+				if (kv.Value is string s) w.WriteStringValue(s);
+				else if (kv.Value is int i) w.WriteNumberValue(i);
+				else
+				{
+					// Floats always carry a decimal point, so they read back as floats, not ints.
+					var f = ((float)kv.Value).ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+					w.WriteRawValue(f.Contains('.') || f.Contains('E') ? f : f + ".0");
+				}
+			}
+			w.WriteEndObject();
 		}
 	}
 }
