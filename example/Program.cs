@@ -26,7 +26,7 @@ public static class Program
 		new GameObject("TutorialManager").AddComponent<TutorialManager>();
 		EngineHost.LoadScene("City");
 		EngineHost.Frame();
-		Console.WriteLine("City objects: NPC, PathNode, Shop, Gate, Balloon, Character, Mailbox, Parcel_1, Parcel_2; spawn point of the NPC: " + spawnGroup.GetSpawnPointForNPCEntity(GameObject.Find("NPC").GetComponent<CityEntityNPC>()).name);
+		Console.WriteLine("City objects: NPC, PathNode, Shop, Gate, Balloon, Character, Mailbox, Parcel_1, Parcel_2; GUI: StartButton, TitanTowerButton, MagnifyingGlass, PauseButton, ResumeButton; spawn point of the NPC: " + spawnGroup.GetSpawnPointForNPCEntity(GameObject.Find("NPC").GetComponent<CityEntityNPC>()).name);
 		Status();
 
 		string line;

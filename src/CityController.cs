@@ -172,7 +172,7 @@ public class CityController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Whether a tappable item's collider lies under the screen point, seen from any camera.
+	/// Whether a tappable item's collider (3D or 2D) lies under the screen point, seen from any camera.
 	/// </summary>
 	public static bool IsOverUIItem(Vector3 screenPoint)
 	{
@@ -182,6 +182,12 @@ public class CityController : MonoBehaviour
 			RaycastHit hit;
 			if(Physics.Raycast(cameras[i].ScreenPointToRay(screenPoint), out hit) && hit.collider.GetComponent<tk2dUIItem>() != null)
 				return true;
+			Vector2 point = cameras[i].ScreenToWorldPoint(screenPoint);
+			foreach(BoxCollider2D box in FindObjectsOfType<BoxCollider2D>())
+			{
+				if(box.enabled && (cameras[i].cullingMask & (1 << box.gameObject.layer)) != 0 && box.OverlapPoint(point) && box.GetComponent<tk2dUIItem>() != null)
+					return true;
+			}
 		}
 		return false;
 	}

@@ -12,7 +12,7 @@ public class DialogueTree : MonoBehaviour
 
 	[SerializeField] private TextMeshPro _speakerText;	// Who says the line.
 	[SerializeField] private TextMeshPro _lineText;		// The line.
-	[SerializeField] private tk2dUIItem _tapItem;			// Covers the screen; a tap shows the next line.
+	[SerializeField] private tk2dUIItem _tapItem;		// Covers the screen; a tap shows the next line.
 
 	public Conversation conversation { get; private set; }
 	private int lineIndex;

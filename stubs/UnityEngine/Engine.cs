@@ -38,7 +38,7 @@ namespace UnityEngine
 
 		// Messages: found by name on the class and its bases (private or not), cached per type.
 		static readonly Dictionary<(Type, string, int), MethodInfo> messageCache = new Dictionary<(Type, string, int), MethodInfo>();
-		static bool IsEngineBase(Type t) => t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour) || t == typeof(ScriptableObject) || t == typeof(object);
+		internal static bool IsEngineBase(Type t) => t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour) || t == typeof(ScriptableObject) || t == typeof(object);
 		internal static MethodInfo FindMessage(Type type, string name, int paramCount)
 		{
 			var key = (type, name, paramCount);

@@ -12,7 +12,7 @@ namespace UnityEngine
 		readonly Dictionary<Object, Object> map = new Dictionary<Object, Object>();
 		readonly Dictionary<object, object> seen = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 
-		internal static Object Instantiate(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
+		internal static Object Instantiate(Object original, Transform parent, Vector3? position, Quaternion rotation)
 		{
 			if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
@@ -39,8 +39,8 @@ namespace UnityEngine
 					rt.parentT = parent;
 					parent.children.Add(rt);
 				}
-				if (position.HasValue) { rt.position = position.Value; rt.rotation = rotation ?? Quaternion.identity; }
-				else if (parent != null ? worldSpace : st.parentT != null) { rt.position = st.position; rt.rotation = st.rotation; var ps = parent != null ? parent.lossyScale : Vector3.one; var ws = st.lossyScale; rt.localScale = new Vector3(ps.x != 0 ? ws.x / ps.x : 0, ps.y != 0 ? ws.y / ps.y : 0, ps.z != 0 ? ws.z / ps.z : 0); }
+				if (position.HasValue) { rt.position = position.Value; rt.rotation = rotation; }
+				else if (parent == null && st.parentT != null) { rt.position = st.position; rt.rotation = st.rotation; var ps = parent != null ? parent.lossyScale : Vector3.one; var ws = st.lossyScale; rt.localScale = new Vector3(ps.x != 0 ? ws.x / ps.x : 0, ps.y != 0 ? ws.y / ps.y : 0, ps.z != 0 ? ws.z / ps.z : 0); }
 			}
 			finally { EngineCore.building--; }
 			if (parent == null || parent.gameObject.inScene) EngineCore.AdoptIntoScene(root);
@@ -88,7 +88,7 @@ namespace UnityEngine
 		}
 
 		// The engine's own bases hold engine state, not serialized fields.
-		static bool IsStop(Type t) => t == typeof(object) || t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour) || t == typeof(ScriptableObject) || t == typeof(Transform);
+		static bool IsStop(Type t) => EngineCore.IsEngineBase(t) || t == typeof(Transform);
 
 		static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
 		internal static FieldInfo[] CopyableFields(Type type)
