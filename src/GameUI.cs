@@ -17,7 +17,7 @@ public class GameUI : MonoBehaviour
 	public Transform missionFlagIcon { get { return _missionFlagIcon; } }
 
 	[SerializeField]
-	private GameObject mySquadButton;	// Opens the player's squad.
+	private GameObject mySquadButton;	// The button of the player's squad.
 	[SerializeField]
 	private GameObject cinemaBars;		// The bars over and under the screen in cut scenes.
 	[SerializeField]

@@ -328,7 +328,7 @@ public class Tutorial_EnhanceFigureTower : Tutorial
 		Color white = Color.white;
 		towerController.exitButton.enabled = true;
 		exitSprite.color = white;
-		characterView.combineButton.SetEnabled(true);
+		characterView.modChipButton.SetEnabled(true);
 		characterView.customizeButton.SetEnabled(true);
 		characterView.leftNavButton.enabled = true;
 		leftNavSprite.color = white;

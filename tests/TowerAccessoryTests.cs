@@ -178,7 +178,7 @@ public class TowerAccessoryTests : IDisposable
 		EngineHost.Tap(Vector2.zero);
 		EngineHost.Run(1f);
 		Assert.True(tower.exitButton.enabled && combine.backButton.enabled && combine.silkieButton.enabled && combine.pageController.dragEnabled && page.items[1].uiItem.enabled);
-		Assert.True(view.leftNavButton.enabled && view.combineButton.uiItem.enabled && view.abilities.uiItems[0].enabled && view.luckStat.uiItem.enabled);
+		Assert.True(view.leftNavButton.enabled && view.combineButton.uiItem.enabled && view.modChipButton.uiItem.enabled && view.abilities.uiItems[0].enabled && view.luckStat.uiItem.enabled);
 		Assert.Equal(1, PlayerPrefs.GetInt("TutorialStepDone_Enhance Fig Tower"));
 	}
 

@@ -13,7 +13,6 @@ namespace UnityEngine
 		public int cullingMask { get; set; } = -1;
 		public float depth { get; set; }
 		// The camera draws the whole screen.
-		static Rect pixelRect => new Rect(0f, 0f, Screen.width, Screen.height);
 		static float aspect => Screen.height > 0 ? (float)Screen.width / Screen.height : 1f;
 
 		public static Camera main => allCameras.Where(c => c.CompareTag("MainCamera")).FirstOrDefault();
@@ -33,8 +32,8 @@ namespace UnityEngine
 			var local = new Vector3((position.x - 0.5f) * 2f * h.x, (position.y - 0.5f) * 2f * h.y, position.z);
 			return transform.position + transform.rotation * local;
 		}
-		public Vector3 ViewportToScreenPoint(Vector3 p) { var r = pixelRect; return new Vector3(r.x + p.x * r.width, r.y + p.y * r.height, p.z); }
-		public Vector3 ScreenToViewportPoint(Vector3 p) { var r = pixelRect; return new Vector3(r.width != 0f ? (p.x - r.x) / r.width : 0f, r.height != 0f ? (p.y - r.y) / r.height : 0f, p.z); }
+		public Vector3 ViewportToScreenPoint(Vector3 p) => new Vector3(p.x * Screen.width, p.y * Screen.height, p.z);
+		public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(Screen.width != 0 ? p.x / Screen.width : 0f, Screen.height != 0 ? p.y / Screen.height : 0f, p.z);
 		public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));
 		public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
 		public Ray ScreenPointToRay(Vector3 position)

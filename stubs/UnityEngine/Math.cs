@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the math value types (Vector2/3, Quaternion, Color, Color32, Rect, Bounds) and Mathf.
+// Stand-in for the Unity engine: the math value types (Vector2/3, Quaternion, Color, Color32, Bounds) and Mathf.
 using System;
 using System.Globalization;
 
@@ -124,12 +124,6 @@ namespace UnityEngine
 		static byte B(float f) => (byte)Mathf.Round(Mathf.Clamp01(f) * 255f);
 		public static implicit operator Color32(Color c) => new Color32(B(c.r), B(c.g), B(c.b), B(c.a));
 		public override string ToString() => $"RGBA({r}, {g}, {b}, {a})";
-	}
-
-	public struct Rect
-	{
-		public float x, y, width, height;
-		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 	}
 
 	public struct Bounds
