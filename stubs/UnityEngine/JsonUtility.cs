@@ -13,12 +13,8 @@ namespace UnityEngine
 {
 	public static class JsonUtility
 	{
-		static readonly Dictionary<Type, FieldInfo[]> cache = new Dictionary<Type, FieldInfo[]>();
-		static FieldInfo[] Fields(Type type)
-		{
-			if (cache.TryGetValue(type, out var fs)) return fs;
-			return cache[type] = Cloner.CopyableFields(type).Where(f => f.IsPublic || f.IsDefined(typeof(SerializeField), false)).ToArray();
-		}
+		// Public and [SerializeField] fields.
+		static IEnumerable<FieldInfo> Fields(Type type) => Cloner.CopyableFields(type).Where(f => f.IsPublic || f.IsDefined(typeof(SerializeField), false));
 
 		public static string ToJson(object obj)
 		{

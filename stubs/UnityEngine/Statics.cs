@@ -112,11 +112,7 @@ namespace UnityEngine
 	{
 		// Outside tests (EngineHost.Reset gives each a fresh temp folder) saves persist between runs, as on a device.
 		public static string persistentDataPath { get; internal set; } = DefaultDataPath();
-		static string DefaultDataPath()
-		{
-			var local = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-			return Path.Combine(string.IsNullOrEmpty(local) ? Path.GetTempPath() : local, "unity3d", "DefaultCompany", "Game");
-		}
+		static string DefaultDataPath() => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "unity3d", "DefaultCompany", "Game");
 	}
 
 	// PlayerPrefs: kept in memory and written as JSON to <persistentDataPath>/PlayerPrefs.json on Save (and on quit).
