@@ -47,6 +47,7 @@ public class AccessoryBattleItem : MonoBehaviour
 			yield return null;
 		// A frame more, for what waits on the same animations.
 		yield return null;
-		ObjectPool.PoolObject(gameObject);
+		// Left in the battle scene, so it goes with it: its Start hooks that battle only.
+		ObjectPool.PoolObject(gameObject, false);
 	}
 }

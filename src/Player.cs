@@ -91,6 +91,12 @@ public class Player : MonoBehaviour
 		string json = SaveUtility.GetString(SAVE_KEY, string.Empty);
 		data = string.IsNullOrEmpty(json) ? new SaveData() : JsonUtility.FromJson<SaveData>(json);
 		_currentDailyMission = JsonUtility.FromJson<DailyMissionData>(data.currentDailyMission);
+		EventMessenger.Instance.AddListener<DailyMissionExpiredEvent>(HandleDailyMissionExpired);
+	}
+
+	void OnDestroy()
+	{
+		EventMessenger.Instance.RemoveListener<DailyMissionExpiredEvent>(HandleDailyMissionExpired);
 	}
 
 	private void Save()
@@ -295,6 +301,18 @@ public class Player : MonoBehaviour
 	{
 		_currentDailyMission = dailyMission;
 		data.currentDailyMission = dailyMission == null ? string.Empty : JsonUtility.ToJson(dailyMission);
+		Save();
+	}
+
+	/// <summary>
+	/// A daily mission is removed, taken or completed, once its time runs out, so its uid (which
+	/// comes round again each week) can be taken again.
+	/// </summary>
+	private void HandleDailyMissionExpired(DailyMissionExpiredEvent expiredEvent)
+	{
+		int uid = expiredEvent.dailyMissionData.uid;
+		data.activeMissions.RemoveAll(x => x.uid == uid);
+		data.completedMissions.RemoveAll(x => x.uid == uid);
 		Save();
 	}
 

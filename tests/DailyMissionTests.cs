@@ -153,6 +153,8 @@ public class DailyMissionTests : IDisposable
 	{
 		BuildCity();
 		var old = Mission;
+		Player.instance.AddMission(old.uid, true);
+		Player.instance.CompleteMission(old.uid);
 		DailyMissionData expired = null, raised = null;
 		Manager.DailyMissionExpired += m => expired = m;
 		Action<DailyMissionExpiredEvent> listener = e => raised = e.dailyMissionData;
@@ -169,6 +171,8 @@ public class DailyMissionTests : IDisposable
 		Assert.Same(old, raised);
 		Assert.NotSame(old, Mission);
 		Assert.InRange(Mission.GetTimeSpanRemaining().TotalHours, 23.9, 24);
+		// The expired one was removed from the player's missions: the next (same weekday uid) can be taken.
+		Assert.True(Manager.IsDailyMissionAvailable());
 	}
 
 	[Fact]

@@ -184,6 +184,27 @@ public class PreBattleTests : IDisposable
 		Assert.False(item.gameObject.activeSelf);
 	}
 
+	// Pooled with its battle, the item follows a later battle's waiting too.
+	[Fact]
+	public void Job4_Boomtube_InALaterBattle_HidesItsCameraWhileThatBattleWaits()
+	{
+		PreBattle();
+		for (int i = 0; i < 2; i++)
+		{
+			if (i == 1) PreBattleController.StartPreBattle(new BattleConfiguration { figures = new[] { new TournamentRoundFigureData { characterUID = 2, level = 1 } } });
+			Until(() => PreBattleController.Instance != null && LoadingScreenCover.allowInit, 3f);
+			BattleController b = Battle(PreBattleController.Instance, i);
+			Until(() => b.playerAccessoryButton.currentFillAmount >= 1f, 12f);
+			EngineHost.Tap(b.playerAccessoryButton.uiItem);
+			Until(() => !b.waiting, 1.6f);
+			GameObject temp = GameObject.Find("TempCamera");
+			b.ForceStartWaiting();
+			Assert.False(temp.activeSelf);
+			b.ForceEndWaiting();
+			EngineHost.Run(1f);
+		}
+	}
+
 	[Fact]
 	public void Job5_PreBattle_TheBarListsTheEquipped_APickChoosesOne_GoStartsTheBattleWithItAndTheParty()
 	{

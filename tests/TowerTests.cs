@@ -120,13 +120,14 @@ public class TowerTests : IDisposable
 		{
 			EngineHost.Reset();
 			PlayerPrefs.SetString("Player", "{\"characters\":[{\"_uid\":0,\"_level\":9}," + Cyborg10 + "]}");
-			foreach (string step in new[] { "Equip New ModChip", "Enhance Fig City", "Mod Chip Tower Equip" })
+			foreach (string step in new[] { "Equip New ModChip", "Enhance Figure City Step", "Mod Chip Tower Equip" })
 				PlayerPrefs.SetInt("TutorialStepDone_" + step, 1);
 			// The city of the tutorial tests (issue 7), whose tower button loads the tower.
 			CityController city = (CityController)typeof(TutorialTests).GetMethod("BuildCity", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { true });
 			EngineHost.RegisterScene("TitanTower", () => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Tower/TitanTower")));
 			EngineHost.Run(1f);
 			Assert.False(city.cityCharacter.AllowInput || PauseManager.instance.isEnabled);
+			Assert.StartsWith("Tap here to go to your tower and customize", Shown());
 			EngineHost.Tap(city.titanTowerBtnObj.GetComponent<tk2dUIItem>());
 			Assert.True(city.cityCharacter.AllowInput && PauseManager.instance.isEnabled);
 			EngineHost.Run(2f);

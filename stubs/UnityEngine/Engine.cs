@@ -268,6 +268,8 @@ namespace UnityEngine
 		internal static void Quit()
 		{
 			foreach (var c in components.ToArray()) if (c is MonoBehaviour mb && !mb.destroyed && mb.gameObject.activeInHierarchy) Send(mb, "OnApplicationQuit");
+			// Then, as the engine shuts down, every object is destroyed (OnDisable, OnDestroy).
+			foreach (var go in objects.ToArray()) if (!go.destroyed && go.transform.parentT == null) DestroyNow(go);
 			PlayerPrefs.Save();
 		}
 

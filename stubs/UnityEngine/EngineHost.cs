@@ -101,7 +101,7 @@ namespace UnityEngine
 		// Loads a registered scene now (between frames).
 		public static void LoadScene(string name) => SceneManager.LoadNow(name);
 
-		// Sends OnApplicationQuit to the active behaviours and saves PlayerPrefs.
+		// Sends OnApplicationQuit to the active behaviours, destroys every object and saves PlayerPrefs.
 		public static void Quit() => EngineCore.Quit();
 
 		internal static void WriteLog(LogType type, string text)
