@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The battle's accessory button (Prefabs/Battle/AccessoryButton), hidden without an accessory.
+/// The battle's accessory button (in the battle prefab, Prefabs/Battle/Battle), hidden without an accessory.
 /// Its enter state plays as the battle starts; then it fills over fillTime seconds of running
 /// battle. A tap when full, or ForceActivateAccessory, uses the accessory: the battle waits while
 /// the accessory's battle item plays on its target (the item ends the wait).
@@ -64,6 +64,12 @@ public class AccessoryBattleButton : MonoBehaviour
 	{
 		BattleController battle = BattleController.instance;
 		currentFillAmount = _fillSprite.fill = 0f;
+		// An accessory without a battle item has nothing to play: the battle goes on.
+		if(string.IsNullOrEmpty(accessory.battleItemPath))
+		{
+			battle.ForceEndWaiting();
+			return;
+		}
 		battle.ForceStartWaiting();
 		BattleCharacter target = accessory.targetsOwnSide ? battle.playerCharacter : battle.enemyCharacter;
 		AccessoryBattleItem item = ObjectPool.GetObjectFromResource<AccessoryBattleItem>(accessory.battleItemPath, target.transform.position, false);

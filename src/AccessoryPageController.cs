@@ -38,6 +38,8 @@ public class AccessoryPageController : MonoBehaviour
 
 	void OnEnable()
 	{
+		// The list pages again each time it opens, whatever a tutorial turned off.
+		dragNavigationEnabled = true;
 		// The portraits are kept and filled again, so one pointed at stays where it was.
 		List<AccessoryItemDefinition> accessories = Player.instance.accessories;
 		while(portraits.Count > accessories.Count)

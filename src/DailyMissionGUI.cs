@@ -451,6 +451,11 @@ public class DailyMissionGUI : MonoBehaviour, IPoolable
         cancelButton.enabled = true;
         confirmButton.enabled = true;
         progressButton.gameObject.SetActive(true);
+        debugDailyMissionsToggleBtn.gameObject.SetActive(true);
+        debugGenerateMission.gameObject.SetActive(true);
+        debugFastForwardHour.gameObject.SetActive(true);
+        debugFastForwardMin.gameObject.SetActive(true);
+        debugFastForwardSec.gameObject.SetActive(true);
     }
 
     void HandleDebugDailyMissionsToggle()

@@ -13,6 +13,7 @@ public class GameManager : MonoBehaviour
 	public CharacterDatabase characterDatabase { get; private set; }
 	public AchievementsDatabase achievementsDatabase { get; private set; }
 	public ItemDatabase itemDatabase { get; private set; }
+	public bool titleScreenShown { get; set; }
 
 	void Awake()
 	{

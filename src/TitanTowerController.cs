@@ -43,7 +43,7 @@ public class TitanTowerController : MonoBehaviour
 		exitButton.OnClick += Exit;
 		toyboxButton.OnClick += OpenToybox;
 		awardsButton.OnClick += ShowAwards;
-		accessoriesButton.OnClick += () => ShowPage("accessorySelect", true);
+		accessoriesButton.OnClick += () => { if(!topMenuAnimator.IsPlaying()) ShowPage("accessorySelect", true); };
 		accessorySelect.accessoryPageController.AccessorySelected += ShowAccessory;
 		ShowPage("topMenu", true);
 	}
@@ -57,9 +57,10 @@ public class TitanTowerController : MonoBehaviour
 			topMenuAnimator.Play("intro", 0, 0f);
 	}
 
+	// The top menu's buttons take no tap while its intro plays.
 	void OpenToybox()
 	{
-		if(Player.instance.characters.Count == 0)
+		if(Player.instance.characters.Count == 0 || topMenuAnimator.IsPlaying())
 			return;
 		characterView.Init(Player.instance.characters[0], Player.instance.characters, Player.instance);
 		ShowPage("characterView", true);
@@ -73,6 +74,8 @@ public class TitanTowerController : MonoBehaviour
 
 	void ShowAwards()
 	{
+		if(topMenuAnimator.IsPlaying())
+			return;
 		if(achievementScreen == null)
 			achievementScreen = ObjectPool.GetObjectFromResource<AchievementScreen>(ACHIEVEMENT_SCREEN_PATH);
 		achievementScreen.Init();

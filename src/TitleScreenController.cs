@@ -24,6 +24,10 @@ public class TitleScreenController : MonoBehaviour
 	void Awake()
 	{
 		instance = this;
+		// It shows once, when the program starts: the city loaded again comes without it.
+		if(GameManager.instance.titleScreenShown)
+			titleScreen.SetActive(false);
+		GameManager.instance.titleScreenShown = true;
 	}
 
 	void OnEnable()

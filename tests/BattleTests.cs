@@ -19,7 +19,7 @@ public class BattleTests : IDisposable
 		PlayerPrefs.SetString("Player", "{\"characters\":[" + string.Join(",", party.Select(u => "{\"_uid\":" + u + ",\"_level\":1}")) + "],\"activeParty\":[" + string.Join(",", party.Select((u, i) => i)) + "]}");
 		foreach (string step in Steps.Where(s => s != tutorial))
 			PlayerPrefs.SetInt("TutorialStepDone_" + step, 1);
-		EngineHost.RegisterScene(BattleController.BATTLE_SCENE, BuildBattle);
+		EngineHost.RegisterScene(BattleController.BATTLE_SCENE, () => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Battle/Battle")));
 		new GameObject("GameManager").AddComponent<GameManager>();
 		new GameObject("Player").AddComponent<Player>();
 		new GameObject("Audio").AddComponent<GFAudioManager>();
@@ -31,56 +31,6 @@ public class BattleTests : IDisposable
 
 	static BattleConfiguration Opponents(int level, params int[] uids) =>
 		new BattleConfiguration { figures = uids.Select(u => new TournamentRoundFigureData { characterUID = u, level = level }).ToArray() };
-
-	// The battle scene as the host builds it: the GUI camera, the pause manager, a camera, a fighter and an
-	// action meter per side (the opponent's played by its AI), the pickups and the pause screen.
-	internal static void BuildBattle()
-	{
-		Cam("GUICamera", "UI").AddComponent<GUICamera>();
-		new GameObject("PauseManager").AddComponent<PauseManager>();
-		GameObject root = new GameObject("Battle");
-		root.SetActive(false);
-		BattleCharacter player = Add<BattleCharacter>(root, "Player"), enemy = Add<BattleCharacter>(root, "Enemy");
-		ActionMeter playerMeter = Meter(player, enemy, -300f), enemyMeter = Meter(enemy, player, 300f);
-		enemyMeter.gameObject.AddComponent<PlayerAI>();
-		Set(Add<BattleObjectManager>(root, "Pickups"), "_spawnAreaMin", new Vector3(-300f, -100f), "_spawnAreaMax", new Vector3(300f, 100f));
-		PauseScreen pause = Add<PauseScreen>(root, "PauseScreen");
-		Set(pause, "_homeButton", Add<tk2dSprite>(pause.gameObject, "HomeButton").gameObject);
-		Set(root.AddComponent<BattleController>(), "_playerCharacter", player, "_enemyCharacter", enemy, "_playerActionMeter", playerMeter, "_enemyActionMeter", enemyMeter,
-			"_pauseScreen", pause, "_playerAccessoryButton", UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Battle/AccessoryButton")).GetComponent<AccessoryBattleButton>(), "_playerBattleCamera", Cam("PlayerCamera", "Default").AddComponent<tk2dCamera>(), "_enemyBattleCamera", Cam("EnemyCamera", "Default").AddComponent<tk2dCamera>());
-		root.SetActive(true);
-	}
-
-	static ActionMeter Meter(BattleCharacter own, BattleCharacter opponent, float y)
-	{
-		ActionMeter meter = Add<ActionMeter>(own.gameObject, "Meter");
-		meter.transform.position = new Vector3(-200f, y, 0f);
-		AbilityButton[] buttons = { Add<AbilityButton>(meter.gameObject, "Ability0"), Add<AbilityButton>(meter.gameObject, "Ability1") };
-		foreach (AbilityButton button in buttons)
-			Set(button, "_actionMeter", meter, "_uiItem", button.gameObject.AddComponent<tk2dUIItem>());
-		Set(meter, "_battleCharacter", own, "_opponent", opponent, "_fillCastSprite", Add<FillSprite>(meter.gameObject, "CastFill"),
-			"_fillChannelSprite", Add<FillSprite>(meter.gameObject, "ChannelFill"), "_abilityButtons", buttons);
-		return meter;
-	}
-
-	static GameObject Cam(string name, string layer)
-	{
-		Camera camera = new GameObject(name).AddComponent<Camera>();
-		camera.orthographic = true; camera.cullingMask = LayerMask.GetMask(layer);
-		return camera.gameObject;
-	}
-
-	static T Add<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject go = new GameObject(name) { layer = 5 };
-		go.transform.SetParent(parent.transform, false);
-		return go.AddComponent<T>();
-	}
-
-	static void Set(object target, params object[] fieldsAndValues)
-	{
-		for (int i = 0; i < fieldsAndValues.Length; i += 2) EngineHost.SetField(target, (string)fieldsAndValues[i], fieldsAndValues[i + 1]);
-	}
 
 	static void Until(Func<bool> done, float seconds, Action each = null)
 	{

@@ -92,7 +92,7 @@ public class CityEntityTests : IDisposable
 			State<T>("figure", "useFigureConditions", true, "figureConditions", new[] { new S.Condition_Figure { type = S.FigureConditionType.Character, figureUID = 2, comparison = Comparison.AtLeast, inParty = true } }),
 			State<T>("convo", "useConversationPlayed", true, "conversationPlayed", Convo("Citizen_Greeting")),
 			State<T>("night", "useTimeOfDay", true, "timeOfDay", TimeOfDay.Night),
-			State<T>("mission", "useMissionConditions", true, "missionConditions", new[] { new S.Condition_Mission { missionUID = 1, state = S.MissionState.Complete, daysAfter = 1 } }),
+			State<T>("mission", "useMissionConditions", true, "missionConditions", new[] { new S.Condition_Mission { missionUID = 3, state = S.MissionState.Complete, daysAfter = 1 } }),
 			State<T>("news", "useNewsFlash", true, "newsFlash", new S.Condition_NewsFlash { uid = 1, state = S.MissionState.Active }),
 		};
 	}
@@ -119,8 +119,8 @@ public class CityEntityTests : IDisposable
 		player.SetActiveParty(player.characters); Expect("figure");
 		player.SetConversationPlayed(Convo("Citizen_Greeting")); Expect("convo");
 		RunUntil(() => !Communicator.instance.isDayTime); Expect("night");
-		player.AddMission(1, false);
-		player.CompleteMission(1); Expect("night");
+		player.AddMission(3, false);
+		player.CompleteMission(3); Expect("night");
 		RunUntil(() => Communicator.instance.isDayTime); Expect("mission");
 		RunUntil(() => Communicator.instance.IsActiveNewsFlash(1)); Expect("news");
 	}
@@ -137,7 +137,7 @@ public class CityEntityTests : IDisposable
 		CityNPCNew body = npc.cityNPC;
 		Assert.Equal("NPC_Citizen", body.name);
 		Assert.Same(npc.transform, body.transform.parent);
-		Assert.True(body.iconHolder.gameObject.activeSelf);    // side mission 1 not yet taken
+		Assert.True(body.iconHolder.gameObject.activeSelf);    // the Find mission not yet taken
 		Assert.Equal("gui_citynotifiers_missionbubble", body.landmark.icon.sprite.CurrentSprite.name);
 
 		EngineHost.Scroll(-10f);
@@ -159,7 +159,7 @@ public class CityEntityTests : IDisposable
 		Assert.False(dialogue.gameObject.activeSelf);
 		Assert.Equal(Vector3.zero, CityController.instance.cityCharacter.transform.position);    // taps on the NPC and the dialogue do not walk
 		Assert.Equal(1, SaveUtility.GetInt("Citizen_Main"));
-		Assert.True(Player.instance.HasActiveMission(1));
+		Assert.True(Player.instance.HasActiveMission(2));
 		Assert.False(body.iconHolder.gameObject.activeSelf);
 
 		npc.isHidden = true;
@@ -267,16 +267,16 @@ public class CityEntityTests : IDisposable
 	{
 		EngineHost.Reset();
 		BuildCity();
-		S.Condition_Mission Mission(IsOrNot isOrNot, S.MissionState state) { return new S.Condition_Mission { missionUID = 1, isOrNot = isOrNot, state = state }; }
+		S.Condition_Mission Mission(IsOrNot isOrNot, S.MissionState state) { return new S.Condition_Mission { missionUID = 3, isOrNot = isOrNot, state = state }; }
 		var npc = Npc(
 			N("offered", "useMissionConditions", true, "missionConditions", new[] { Mission(IsOrNot.Is, S.MissionState.Unassigned) }),
 			N("taken", "useMissionConditions", true, "missionConditions", new[] { Mission(IsOrNot.IsNot, S.MissionState.Unassigned), Mission(IsOrNot.IsNot, S.MissionState.Complete) }),
 			N("done", "useMissionConditions", true, "missionConditions", new[] { Mission(IsOrNot.Is, S.MissionState.Complete) }));
 		EngineHost.Frame();
 		Assert.Equal("offered", npc.activeState.name);
-		Player.instance.AddMission(1, true);
+		Player.instance.AddMission(3, true);
 		Assert.Equal("taken", npc.activeState.name);
-		Player.instance.CompleteMission(1);
+		Player.instance.CompleteMission(3);
 		Assert.Equal("done", npc.activeState.name);
 	}
 

@@ -19,7 +19,7 @@ public class PreBattleTests : IDisposable
 		foreach (string step in Resources.Load<TutorialDatabase>("Databases/TutorialDatabase").tutorials.SelectMany(t => t.tutorialSteps).Select(s => s.name).Append("Accessory Tower Equip").Except(steps))
 			PlayerPrefs.SetInt("TutorialStepDone_" + step, 1);
 		EngineHost.RegisterScene(PreBattleController.PRE_BATTLE_SCENE, () => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/GUI/PreBattle")));
-		EngineHost.RegisterScene(BattleController.BATTLE_SCENE, BattleTests.BuildBattle);
+		EngineHost.RegisterScene(BattleController.BATTLE_SCENE, () => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Battle/Battle")));
 		new GameObject("GameManager").AddComponent<GameManager>();
 		new GameObject("Player").AddComponent<Player>();
 		new GameObject("Audio").AddComponent<GFAudioManager>();

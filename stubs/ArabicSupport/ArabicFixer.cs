@@ -64,11 +64,6 @@ namespace ArabicSupport
 
 		const string mirrored = "()[]{}<>\u00AB\u00BB";
 
-		public static string Fix(string str)
-		{
-			return Fix(str, true, false);
-		}
-
 		public static string Fix(string str, bool showTashkeel, bool useHinduNumbers)
 		{
 			if (string.IsNullOrEmpty(str))
