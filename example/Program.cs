@@ -1,32 +1,43 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 
-// The console host: plays the engine's part for the city. It builds the city scene from the game's
-// classes as the scene file would hold them, runs its frames, and reads commands from standard input:
-//   tap NAME       taps the named object: its tk2dUIItem if it has one, else its point on the screen
+// The console host: plays the engine's part. It builds the city scene from the game's classes as the
+// scene file would hold them, the other scenes from their prefabs, runs its frames, and reads commands
+// from standard input:
+//   tap NAME       taps the named object (A/B names B under A): its tk2dUIItem if it has one, else its point on the screen
 //   tap X Y        taps a screen point (pixels from the lower left of a 1024x768 screen)
 //   drag NAME NAME presses the first object's tk2dUIItem, moves to the second object, releases there
 //   wait SECONDS   runs the game for that long
+//   battle UID LEVEL [UID LEVEL ...]  the pre-battle screen against that party, as a city starts a battle
+//   elevator       shows the character select elevator over the city
 //   quit           quits (so does the end of the input)
 // It prints what the game logs, and a status line after each command.
 public static class Program
 {
 	static NPCSpawnGroup spawnGroup;
+	static int pickupsNamed;
 
 	public static void Main()
 	{
 		EngineHost.RegisterScene("City", BuildCity);
-		EngineHost.RegisterScene(CityController.TITAN_TOWER_SCENE, () => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Tower/TitanTower")));
+		EngineHost.RegisterScene(CityController.TITAN_TOWER_SCENE, () => Instantiate("Prefabs/Tower/TitanTower"));
+		EngineHost.RegisterScene(PreBattleController.PRE_BATTLE_SCENE, () => Instantiate("Prefabs/GUI/PreBattle"));
+		EngineHost.RegisterScene(BattleController.BATTLE_SCENE, () => Instantiate("Prefabs/Battle/Battle"));
 		// The objects that live across scenes.
 		new GameObject("GameManager").AddComponent<GameManager>();
 		new GameObject("Player").AddComponent<Player>();
 		new GameObject("GFAudioManager").AddComponent<GFAudioManager>();
 		new GameObject("CoreGameTutorial").AddComponent<CoreGameTutorial>();
 		new GameObject("TutorialManager").AddComponent<TutorialManager>();
+		new GameObject("GameSkinManager").AddComponent<GameSkinManager>();
 		EngineHost.LoadScene("City");
 		EngineHost.Frame();
-		Console.WriteLine("City objects: NPC, PathNode, Shop, Gate, Balloon, Character, Mailbox, Parcel_1, Parcel_2; GUI: StartButton, TitanTowerButton, MagnifyingGlass, PauseButton, ResumeButton; spawn point of the NPC: " + spawnGroup.GetSpawnPointForNPCEntity(GameObject.Find("NPC").GetComponent<CityEntityNPC>()).name);
+		Console.WriteLine("City objects: NPC, PathNode, Shop, Gate, Balloon, Character, Mailbox, Parcel_1, Parcel_2; GUI: StartButton, TitanTowerButton, MagnifyingGlass, PauseButton, ResumeButton, "
+			+ "MissionsButton, MissionsCloseButton, CityReward/RewardPanel/CloseButton; DialogueTree (the next line of a conversation); a popup's ConfirmButton, CancelButton; "
+			+ "DailyMissionButton, then the panel's ConfirmButton, CancelButton, ProgressButton, DailyMissionGUI/ProgressMenu/Panel/CloseButton, RandomMissionsToggle, GenerateMission, FastForwardHour, FastForwardMin, FastForwardSec; "
+			+ "spawn point of the NPC: " + spawnGroup.GetSpawnPointForNPCEntity(GameObject.Find("NPC").GetComponent<CityEntityNPC>()).name);
 		Status();
 
 		string line;
@@ -47,8 +58,13 @@ public static class Program
 				Tap(words[1]);
 			else if (words[0] == "drag" && words.Length == 3)
 				Drag(words[1], words[2]);
+			else if (words[0] == "battle" && words.Length % 2 == 1 && words.Skip(1).All(w => int.TryParse(w, out _)))
+				PreBattleController.StartPreBattle(new BattleConfiguration { figures = Enumerable.Range(0, words.Length / 2)
+					.Select(i => new TournamentRoundFigureData { characterUID = int.Parse(words[1 + 2 * i]), level = int.Parse(words[2 + 2 * i]) }).ToArray() });
+			else if (words[0] == "elevator" && words.Length == 1)
+				Elevator();
 			else
-				Console.WriteLine("commands: tap NAME | tap X Y | drag NAME NAME | wait SECONDS | quit");
+				Console.WriteLine("commands: tap NAME | tap X Y | drag NAME NAME | wait SECONDS | battle UID LEVEL [UID LEVEL ...] | elevator | quit");
 			// A tap's button comes up in the frame after it.
 			if (words[0] == "tap")
 				EngineHost.Frame();
@@ -69,7 +85,19 @@ public static class Program
 		if (item != null)
 			EngineHost.Tap(item);
 		else
-			EngineHost.Tap((Vector2)Camera.main.WorldToScreenPoint(go.transform.position));
+			EngineHost.Tap((Vector2)go.GetCameraRenderingObject().WorldToScreenPoint(go.transform.position));
+	}
+
+	// The elevator over the city, as a screen holding it shows it: it goes once a character is confirmed.
+	static void Elevator()
+	{
+		if (CityController.instance == null || CharacterSelectElevator.instance != null)
+		{
+			Console.WriteLine("the elevator shows over the city, one at a time");
+			return;
+		}
+		CharacterSelectElevator elevator = Instantiate("Prefabs/GUI/CharacterSelectElevator").GetComponent<CharacterSelectElevator>();
+		elevator.CharacterSelected += () => UnityEngine.Object.Destroy(elevator.gameObject);
 	}
 
 	static void Drag(string from, string to)
@@ -85,17 +113,51 @@ public static class Program
 		EngineHost.Release();
 	}
 
-	// Time, the character, and what each city object shows; in the tower, its page, the ability slots and the bubble.
+	// Time, the character, and what each city object shows; in the tower, its page, the ability slots and the bubble;
+	// in the pre-battle screen, the party and the accessories; in a battle, the fighters, the accessory and the pickups.
 	static void Status()
 	{
+		PopUpBubble shown = UnityEngine.Object.FindObjectsOfType<PopUpBubble>().FirstOrDefault(b => b.IsShowing);
+		string bubble = shown != null ? " | bubble: " + shown.GetComponentInChildren<TMPro.TextMeshPro>().text : "";
 		TitanTowerController tower = TitanTowerController.instance;
 		if (tower != null)
 		{
 			AbilityCustomization custom = tower.characterView.abilityCustomization;
-			PopUpBubble bubble = UnityEngine.Object.FindObjectOfType<PopUpBubble>();
-			Console.WriteLine("  tower: " + tower.CurPage + (custom.gameObject.activeInHierarchy ? " | " + string.Join(", ", Array.ConvertAll(custom.dropSlots, s => s.name + ": "
+			AccessoryPageController pages = tower.accessorySelect.accessoryPageController;
+			Console.WriteLine("  tower: " + tower.CurPage + (pages.gameObject.activeInHierarchy ? " page " + (pages.pageIndex + 1) + " of " + pages.pages.Count + " (drag Pages ExitButton: the next)" : "") + (custom.gameObject.activeInHierarchy ? " | " + string.Join(", ", Array.ConvertAll(custom.dropSlots, s => s.name + ": "
 				+ (s.button != null ? s.button.name + " " + s.button.abilityData.name : "-") + (s.isLocked ? " locked" : "") + string.Concat(Array.ConvertAll(s.textLines, t => t.gameObject.activeSelf ? " " + t.text : "")))) : "")
-				+ (bubble != null && bubble.IsShowing ? " | bubble: " + bubble.GetComponentInChildren<TMPro.TextMeshPro>().text : ""));
+				+ bubble);
+			return;
+		}
+		PreBattleController pre = PreBattleController.Instance;
+		if (pre != null)
+		{
+			AccessorySelectorBar bar = pre.accessorySelectorBar;
+			// The bar's buttons are one prefab: each is named after its accessory, so a tap can name it.
+			bar.accessoryButtons?.ForEach(b => b.name = b.accessorySprite.CurrentSprite.name);
+			Console.WriteLine("  pre-battle: party " + string.Join(", ", Player.instance.activeParty.Select(Figure)) + " | bar (Selected): "
+				+ (bar.accessoryButtons == null ? "-" : string.Join(", ", bar.accessoryButtons.Select(b => b.name))) + (bar.accessoryButtons != null && bar.accessoryButtons.Count > 0 && bar.accessoryButtons[0].gameObject.activeInHierarchy ? " (open)" : "")
+				+ " | chosen: " + (bar.selectedAccessory != null ? bar.selectedAccessory.name : "none") + bubble);
+			return;
+		}
+		BattleController battle = BattleController.instance;
+		if (battle != null && battle.battleStarted)
+		{
+			// Pickups are one prefab: each gets a name of its own, so a tap can name it.
+			var pickups = BattleObjectManager.instance.GetAllObjects<TofuPickup>();
+			pickups.FindAll(p => p.name == "TofuPickup").ForEach(p => p.name = "Tofu" + ++pickupsNamed);
+			Character player = battle.playerCharacter.character, opponent = battle.enemyCharacter.character;
+			AccessoryBattleButton accessory = battle.playerAccessoryButton;
+			Console.WriteLine("  battle " + (battle.isBattleRunning ? (battle.waiting ? "waiting" : "running") : player.hitPoints > 0 && opponent.hitPoints > 0 ? "starting" : "ended")
+				+ " | player " + Figure(player) + " " + player.hitPoints + "/" + player.maxHitPoints + " (PlayerAbility0, PlayerAbility1) | opponent " + Figure(opponent) + " " + opponent.hitPoints + "/" + opponent.maxHitPoints
+				+ ", AI " + (battle.enemyActionMeter.GetComponent<PlayerAI>().isEnabled ? "on" : "off")
+				+ " | AccessoryButton " + (accessory.accessoryUid >= 0 ? string.Format(CultureInfo.InvariantCulture, "{0:0}%", accessory.currentFillAmount * 100f) : "none")
+				+ " | pickups: " + (pickups.Count > 0 ? string.Join(", ", pickups.Select(p => p.name)) : "none") + bubble);
+			return;
+		}
+		if (CityController.instance == null)
+		{
+			Console.WriteLine("  loading");
 			return;
 		}
 		CityEntityNPC npc = GameObject.Find("NPC").GetComponent<CityEntityNPC>();
@@ -115,9 +177,10 @@ public static class Program
 		Console.WriteLine("  coins " + Player.instance.currency + " | missions: " + string.Join(", ", Player.instance.activeMissions.ConvertAll(m => m.uid + " (" + m.progress + (m.completed ? ", completed" : "") + ")"))
 			+ " | mailbox glint " + (GameObject.Find("Mailbox").transform.Find("Glint").gameObject.activeSelf ? "on" : "off") + " | " + QuestItemStatus("Parcel_1") + ", " + QuestItemStatus("Parcel_2")
 			+ (popup != null ? " | popup: " + popup.headerText.text + ", " + popup.amountText.text + ", confirm " + (popup.transform.Find("ConfirmButton").GetComponent<tk2dUIItem>().enabled ? "enabled" : "disabled") : ""));
-		PopUpBubble tutorialBubble = UnityEngine.Object.FindObjectOfType<PopUpBubble>();
-		Console.WriteLine("  title screen " + (TitleScreenController.instance.titleScreenActive ? "up (tap StartButton)" : "closed")
-			+ (tutorialBubble != null && tutorialBubble.IsShowing ? " | tutorial bubble: " + tutorialBubble.GetComponentInChildren<TMPro.TextMeshPro>().text : ""));
+		CharacterSelectElevator elevator = CharacterSelectElevator.instance;
+		Console.WriteLine("  title screen " + (TitleScreenController.instance.titleScreenActive ? "up (tap StartButton)" : "closed") + " | city character " + CityCharacter.characterType
+			+ (elevator != null ? " | elevator (Robin, Starfire, Raven, Cyborg, BeastBoy): popup " + (elevator.popUpWindow.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("CharacterSelector_Popup_Intro") ? elevator.characterSprite.CurrentSprite.name + ", "
+				+ elevator.characterNameTextMesh.text + " (ConfirmButton, CancelButton, CloseButton)" : "closed") : "") + bubble);
 		DailyMissionData daily = DailyMissionManager.instance.currentDailyMission;
 		DailyMissionGUI panel = UnityEngine.Object.FindObjectOfType<DailyMissionGUI>();
 		Console.WriteLine("  daily mission: " + (daily != null ? daily.description : "none") + (panel != null ? " | panel: " + panel.timerText.text : "")
@@ -208,7 +271,7 @@ public static class Program
 		// The GUI: its camera (popups sit at its middle anchor) and, under it, the HUD (the mission flag icon, where a
 		// collected quest item flies; the tower button, the magnifying glass, the pause screen), the title screen and the reward panel.
 		Make("CommunicatorManager", 0f, 0f).AddComponent<CommunicatorManager>();
-		Transform gui = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/GUI/CityGUI")).transform;
+		Transform gui = Instantiate("Prefabs/GUI/CityGUI").transform;
 		Set(city, "_pauseScreen", gui.Find("GameUI/PauseScreen").gameObject, "_titanTowerBtnObj", gui.Find("GameUI/TitanTowerButton").gameObject,
 			"_magnifyingGlassObj", gui.Find("GameUI/MagnifyingGlass").gameObject);
 		GameObject mailboxGO = Make("Mailbox", -2f, -4f, null, false);
@@ -239,6 +302,10 @@ public static class Program
 		Set(go.AddComponent<CityQuestItem>(), "_guid", guid, "_itemUID", 500, "_itemModel", model, "_isUnique", unique);
 		go.SetActive(true);
 	}
+
+	static string Figure(Character figure) => figure.characterDefinition.characterName + " level " + figure.level;
+
+	static GameObject Instantiate(string path) => UnityEngine.Object.Instantiate(Resources.Load<GameObject>(path));
 
 	static string QuestItemStatus(string name)
 	{

@@ -29,7 +29,9 @@ public class GameSkinManager : MonoBehaviour
 
 	void Awake()
 	{
+		// It lives across scene loads, with the other managers.
 		instance = this;
+		DontDestroyOnLoad(gameObject);
 	}
 
 	/// <summary>

@@ -54,7 +54,11 @@ public class TitanTowerController : MonoBehaviour
 			page.SetActive(page.name == pageName);
 		CurPage = pageName;
 		if(animate && pageName == "topMenu")
+		{
+			// Applied at once, so the intro counts as playing from this frame on.
 			topMenuAnimator.Play("intro", 0, 0f);
+			topMenuAnimator.Update(0f);
+		}
 	}
 
 	// The top menu's buttons take no tap while its intro plays.

@@ -64,6 +64,8 @@ namespace UnityEngine
 			if (float.IsNegativeInfinity(normalizedTime)) normalizedTime = s == Current && pending == null ? -1f : 0f;
 			pending = (s, normalizedTime);
 		}
+		// Steps the animator now by deltaTime (0 applies a Play at once).
+		public void Update(float deltaTime) => Advance(deltaTime);
 		public void Rebind() { current = null; entered = false; pending = null; }
 
 		internal override void OnEngineDeactivate() => Rebind();
