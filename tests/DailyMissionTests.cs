@@ -237,7 +237,7 @@ public class DailyMissionTests : IDisposable
 		var close = UnityEngine.Object.FindObjectOfType<DailyMissionProgressMenu>().GetComponentInChildren<tk2dUIItem>();
 		EngineHost.Tap(close);
 		Assert.True(gui.cancelButton.enabled);
-		Assert.True(gui.progressButton.gameObject.activeSelf);
+		Assert.True(gui.progressButton.gameObject.activeSelf && gui.debugGenerateMission.gameObject.activeSelf && gui.debugFastForwardSec.gameObject.activeSelf);
 
 		// Confirm gives the mission and opens the missions list with it.
 		EngineHost.Tap(gui.confirmButton);

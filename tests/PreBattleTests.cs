@@ -12,10 +12,12 @@ public class PreBattleTests : IDisposable
 
 	// Two figures (one in the party), Boomtube (400, hits the opponent) and BoomtubeEscape (403, the own side)
 	// equipped; every tutorial step done but steps, played by the shipped tutorials or by Tutorial_AccessoryEquip.
-	static PreBattleController PreBattle(bool fourStep = false, params string[] steps)
+	static PreBattleController PreBattle(bool fourStep = false, params string[] steps) => PreBattle(400, fourStep, steps);
+
+	static PreBattleController PreBattle(int firstAccessory, bool fourStep, string[] steps)
 	{
 		EngineHost.Reset();
-		PlayerPrefs.SetString("Player", "{\"characters\":[{\"_uid\":1,\"_level\":1},{\"_uid\":3,\"_level\":1}],\"activeParty\":[0],\"items\":[{\"itemUID\":400,\"count\":1},{\"itemUID\":403,\"count\":1}],\"activeAccessories\":[400,403]}");
+		PlayerPrefs.SetString("Player", "{\"characters\":[{\"_uid\":1,\"_level\":1},{\"_uid\":3,\"_level\":1}],\"activeParty\":[0],\"items\":[{\"itemUID\":" + firstAccessory + ",\"count\":1},{\"itemUID\":403,\"count\":1}],\"activeAccessories\":[" + firstAccessory + ",403]}");
 		foreach (string step in Resources.Load<TutorialDatabase>("Databases/TutorialDatabase").tutorials.SelectMany(t => t.tutorialSteps).Select(s => s.name).Append("Accessory Tower Equip").Except(steps))
 			PlayerPrefs.SetInt("TutorialStepDone_" + step, 1);
 		EngineHost.RegisterScene(PreBattleController.PRE_BATTLE_SCENE, () => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/GUI/PreBattle")));
@@ -146,6 +148,21 @@ public class PreBattleTests : IDisposable
 		Assert.Equal(0f, button.currentFillAmount);
 		Until(() => !b.waiting, 1.6f);
 		Assert.Null(Shown());
+	}
+
+	// SmokeBomb has no battle item: used at 100 % (the tutorial holding the battle), it leaves the battle running.
+	[Fact]
+	public void Job3_AnAccessoryWithoutABattleItem_UsedWhenFull_LeavesTheBattleRunning()
+	{
+		BattleController b = Battle(PreBattle(401, false, new[] { FullStep }), 0);
+		AccessoryBattleButton button = b.playerAccessoryButton;
+		Until(() => button.currentFillAmount >= 1f, 12f);
+		EngineHost.Frame();
+		Assert.True(b.waiting);
+		EngineHost.Tap(button.uiItem);
+		EngineHost.Frame();
+		Assert.True(!b.waiting && b.isBattleRunning && button.currentFillAmount < 0.1f);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<AccessoryBattleItem>());
 	}
 
 	[Theory, InlineData(0), InlineData(1)]

@@ -99,6 +99,12 @@ public class TowerAccessoryTests : IDisposable
 		EngineHost.Run(1f);
 		Assert.Null(Shown());
 		Assert.Equal(1, PlayerPrefs.GetInt("TutorialStepDone_Accessory Tower Equip"));
+		// The list pages again once it opens again.
+		EngineHost.Tap(tower.exitButton);
+		EngineHost.Run(0.6f);
+		EngineHost.Tap(tower.accessoriesButton);
+		Swipe(pages.uiItem);
+		Assert.Equal(1, pages.pageIndex);
 	}
 
 	[Fact]

@@ -12,7 +12,7 @@ public class TowerTests : IDisposable
 
 	// A save with the figures (and a mod chip), the objects that live across scenes (the tutorial manager
 	// when a tutorial plays: the other steps are done), and the tower, loaded and past its top menu's intro.
-	static TitanTowerController Tower(string figures, string tutorial = null)
+	static TitanTowerController Tower(string figures, string tutorial = null, bool pastIntro = true)
 	{
 		EngineHost.Reset();
 		PlayerPrefs.SetString("Player", "{\"characters\":[" + figures + "],\"items\":[{\"itemUID\":300,\"count\":1}]}");
@@ -23,7 +23,7 @@ public class TowerTests : IDisposable
 		new GameObject("Player").AddComponent<Player>();
 		new GameObject("Audio").AddComponent<GFAudioManager>();
 		EngineHost.LoadScene("TitanTower");
-		EngineHost.Run(1f);
+		if (pastIntro) EngineHost.Run(1f);
 		return TitanTowerController.instance;
 	}
 
@@ -108,6 +108,20 @@ public class TowerTests : IDisposable
 		Assert.True(screen.dropTarget.enabled && !screen.modChipSelector.ignorePortraitDragging && !screen.modChipSelector.ignorePageDragging);
 		Assert.True(Unlocked(tower));
 		Assert.Equal(1, PlayerPrefs.GetInt("TutorialStepDone_Mod Chip Tower Equip"));
+	}
+
+	// The top menu takes no tap while its intro plays, so the tutorial that waits for the intro gets the toybox's.
+	[Fact]
+	public void ModChipTowerEquip_AToyboxTapDuringTheTopMenusIntroIsIgnored()
+	{
+		TitanTowerController tower = Tower(Beastboy5, "Mod Chip Tower Equip", false);
+		Tutorials();
+		EngineHost.Tap(tower.toyboxButton);
+		Assert.Equal("topMenu", tower.CurPage);
+		EngineHost.Run(1f);
+		EngineHost.Tap(tower.toyboxButton);
+		EngineHost.Run(1f);
+		Assert.Equal("Tap here to see this figure's mod chip.@300,-50", Shown());
 	}
 
 	[Theory]
