@@ -84,6 +84,8 @@ public static class Program
 		tk2dUIItem item = go.GetComponentInChildren<tk2dUIItem>();
 		if (item != null)
 			EngineHost.Tap(item);
+		else if (go.GetCameraRenderingObject() == null)
+			Console.WriteLine("no camera draws " + name);
 		else
 			EngineHost.Tap((Vector2)go.GetCameraRenderingObject().WorldToScreenPoint(go.transform.position));
 	}
@@ -135,7 +137,7 @@ public static class Program
 			AccessorySelectorBar bar = pre.accessorySelectorBar;
 			// The bar's buttons are one prefab: each is named after its accessory, so a tap can name it.
 			bar.accessoryButtons?.ForEach(b => b.name = b.accessorySprite.CurrentSprite.name);
-			Console.WriteLine("  pre-battle: party " + string.Join(", ", Player.instance.activeParty.Select(Figure)) + " | bar (Selected): "
+			Console.WriteLine("  pre-battle (ExitButton, GoButton): party (Slot0, Slot1, Slot2) " + string.Join(", ", Player.instance.activeParty.Select(Figure)) + " | bar (Selected): "
 				+ (bar.accessoryButtons == null ? "-" : string.Join(", ", bar.accessoryButtons.Select(b => b.name))) + (bar.accessoryButtons != null && bar.accessoryButtons.Count > 0 && bar.accessoryButtons[0].gameObject.activeInHierarchy ? " (open)" : "")
 				+ " | chosen: " + (bar.selectedAccessory != null ? bar.selectedAccessory.name : "none") + bubble);
 			return;

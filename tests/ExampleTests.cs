@@ -46,7 +46,7 @@ public class ExampleTests
 	{
 		string printed = Play(true, new[] { "First Cast", "First Channel", "First Tofu", "Battle Tutorial Part 2", "Accessory PreBattle Equip and Usage", "Accessory Battle How to Charge" },
 			new[] { "battle 2 1", "wait 2", "tap Selected", "tap SmokeBomb", "tap GoButton", "wait 13", "tap AccessoryButton" }.Concat(Enumerable.Repeat("wait 5", 20)).ToArray());
-		Assert.Contains("pre-battle: party Beast Boy level 5, Starfire level 10 | bar (Selected): Boomtube, SmokeBomb | chosen: SmokeBomb", printed);
+		Assert.Contains("party (Slot0, Slot1, Slot2) Beast Boy level 5, Starfire level 10 | bar (Selected): Boomtube, SmokeBomb | chosen: SmokeBomb", printed);
 		Assert.Contains("battle waiting | player Beast Boy level 5", printed);
 		Assert.Contains("AccessoryButton 100% | pickups:", printed);
 		Assert.Matches("> tap AccessoryButton\n  battle running .* AccessoryButton 0%", printed);
