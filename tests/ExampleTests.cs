@@ -27,6 +27,7 @@ public class ExampleTests
 		process.StandardInput.Close();
 		string printed = process.StandardOutput.ReadToEnd();
 		process.WaitForExit();
+		Directory.Delete(data, true);
 		Assert.DoesNotContain("Exception", printed);
 		return printed;
 	}
