@@ -13,6 +13,9 @@ public class GameManager : MonoBehaviour
 	public CharacterDatabase characterDatabase { get; private set; }
 	public AchievementsDatabase achievementsDatabase { get; private set; }
 	public ItemDatabase itemDatabase { get; private set; }
+	/// <summary>
+	/// Whether the title screen has shown since the program started.
+	/// </summary>
 	public bool titleScreenShown { get; set; }
 
 	void Awake()
