@@ -82,12 +82,13 @@ public static class Program
 			return;
 		}
 		tk2dUIItem item = go.GetComponentInChildren<tk2dUIItem>();
+		Camera camera = go.GetCameraRenderingObject();
 		if (item != null)
 			EngineHost.Tap(item);
-		else if (go.GetCameraRenderingObject() == null)
+		else if (camera == null)
 			Console.WriteLine("no camera draws " + name);
 		else
-			EngineHost.Tap((Vector2)go.GetCameraRenderingObject().WorldToScreenPoint(go.transform.position));
+			EngineHost.Tap((Vector2)camera.WorldToScreenPoint(go.transform.position));
 	}
 
 	// The elevator over the city, as a screen holding it shows it: it goes once a character is confirmed.
