@@ -206,7 +206,8 @@ public class DailyMissionTests : IDisposable
 	[InlineData(CityName.Metropolis, "menu_dailymission_metropolis", "_metropolis")]
 	public void Panel_ShowsTheCitysArt_TheMission_AndItsButtonsWork(CityName city, string header, string iconPart)
 	{
-		BuildCity(city);
+		// The clock starts at 01:00, so the day and its mission do not end while the time moves on.
+		BuildCity(city, beforeStart: () => DailyMissionManager.debugTimeOffset = DateTime.Today.AddHours(1) - DateTime.Now);
 		var gui = OpenPanel();
 		var colors = city == CityName.JumpCity ? gui.jumpCityColors : city == CityName.Gotham ? gui.gothamColors : gui.metropolisColors;
 		Assert.Equal(header, gui.headerIcon.CurrentSprite.name);
