@@ -43,7 +43,7 @@ public class AccessoryBattleItemBoomtube : AccessoryBattleItem
 
 		if (tempCamera != null)
 		{
-			Destroy(tempCamera);
+			Destroy(tempCamera.gameObject);
 		}
 	}
 

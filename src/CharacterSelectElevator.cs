@@ -116,7 +116,7 @@ public class CharacterSelectElevator : MonoBehaviour
             Language.CurrentLanguage() == LanguageCode.ES)
         {
             headerTitanText.transform.localPosition
-                = new Vector3(headerTitanText.transform.position.x, -20.0f, 0.0f);
+                = new Vector3(headerTitanText.transform.localPosition.x, -20.0f, 0.0f);
             RectTransform rT = (RectTransform)headerTitanText.transform;
             rT.sizeDelta = new Vector2(rT.sizeDelta.x, 40.0f);
         }

@@ -272,7 +272,7 @@ public abstract class CityEntity : MonoBehaviour {
 
 				// Adds a delay after completion, for Is Complete only. Completed on day 5 with
 				// daysAfter 2 stays invalid until day 7.
-				if(condition.state == CityEntityState.MissionState.Complete && condition.isOrNot == IsOrNot.Is && communicator.GetCurrentDay() < player.GetMissionCompletedData(condition.missionUID).dayCompleted + condition.daysAfter)
+				if(condition.state == CityEntityState.MissionState.Complete && condition.isOrNot == IsOrNot.Is && communicator != null && communicator.GetCurrentDay() < player.GetMissionCompletedData(condition.missionUID).dayCompleted + condition.daysAfter)
 					return false;
 			}
 		}

@@ -191,7 +191,7 @@ public class CityEntityNPC : CityEntity
 	/// </summary>
 	private void HandleZoomedIn(){
 		if(cityNPC != null) {
-			if(cityNPC.animatorController != null) {
+			if(cityNPC.animatorTk2d != null) {
 				cityNPC.animatorTk2d.renderersEnabled = true;
 			} else if(cityNPC.staticSprite != null) {
 				cityNPC.staticSpriteRenderer.enabled = true;
@@ -503,6 +503,7 @@ public class CityEntityNPC : CityEntity
 
 		if(landmarkIconTimer != null){
 			ObjectPool.PoolObject(landmarkIconTimer);
+			landmarkIconTimer = null;
 		}
 	}
 

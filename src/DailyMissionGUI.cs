@@ -337,6 +337,7 @@ public class DailyMissionGUI : MonoBehaviour, IPoolable
             missionOrdersText.text = string.Empty;
             rewardText.text = string.Empty;
             timerText.text = string.Empty;
+            confirmButton.gameObject.SetActive(false);
         }
     }
 

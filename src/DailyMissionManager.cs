@@ -214,6 +214,8 @@ public class DailyMissionManager : MonoBehaviour
         if (setup == null)
         {
             Debug.LogError("[DailyMissionManager] - There are no daily mission setups for the mission type of " + newRoll.type + ". Please remedy this.");
+            UnityEngine.Random.InitState(Environment.TickCount);
+            return;
         }
 
         newRoll.difficulty = setup.difficultyLevel;

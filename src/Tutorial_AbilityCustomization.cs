@@ -94,11 +94,9 @@ public class Tutorial_AbilityCustomization : Tutorial{
             CityController.instance.PreventManualWayPoint(false);
             CityController.instance.communicator.pauseTime = false;
             CityController.instance.pinchZoomer.allowPinchZoom = true;
-            // Pan, double-click zoom and the magnifying glass stay disabled after the city
-            // controls are restored.
-            CityController.instance.pinchZoomer.allowPan = false;
-            CityController.instance.pinchZoomer.allowDoubleClickZoomIn = false;
-            CityController.instance.magnifyingGlassObj.GetComponent<BoxCollider2D>().enabled = false;
+            CityController.instance.pinchZoomer.allowPan = true;
+            CityController.instance.pinchZoomer.allowDoubleClickZoomIn = true;
+            CityController.instance.magnifyingGlassObj.GetComponent<BoxCollider2D>().enabled = true;
             GameUI.instance.ShowMySquad();
             GameUI.instance.ShowAllLandmarks();
             GameUI.instance.communicator.SetActive(true);
@@ -120,8 +118,8 @@ public class Tutorial_AbilityCustomization : Tutorial{
         Color white = Color.white;
 
         // Exit and the other menu buttons are locked so the toybox is the only choice.
-        // Accessories, library and awards come back after the toybox click and exit at the end.
-        // The riddler shop button is not re-activated in this method.
+        // Accessories, library and awards come back after the toybox click, exit and the riddler
+        // shop button at the end.
         towerController.exitButton.enabled = false;
         tk2dSprite exitSprite = towerController.exitButton.GetComponentInChildren<tk2dSprite>();
         exitSprite.color = gray;
@@ -249,6 +247,7 @@ public class Tutorial_AbilityCustomization : Tutorial{
         // Undoes every lock applied to the tower menu and character view above.
         towerController.exitButton.enabled = true;
         exitSprite.color = white;
+        towerController.riddlerShopButton.gameObject.SetActive(true);
         characterView.combineButton.SetEnabled(true);
         characterView.modChipButton.SetEnabled(true);
         characterView.leftNavButton.enabled = true;

@@ -247,6 +247,7 @@ public class Tutorial_AccessoryEquip : Tutorial {
         }
         towerController.exitButton.enabled                = true;
         exitSprite.color                                  = white;
+        towerController.riddlerShopButton.gameObject.SetActive(true);
         while (!towerController.accessorySelect.gameObject.activeInHierarchy) {
             yield return null;
         }

@@ -215,6 +215,7 @@ public class Tutorial_AccessoryTowerEquip : Tutorial
 
         towerController.exitButton.enabled = true;
         exitSprite.color = white;
+        towerController.riddlerShopButton.gameObject.SetActive(true);
 
         while (!towerController.accessorySelect.gameObject.activeInHierarchy)
         {

@@ -328,6 +328,7 @@ public class Tutorial_EnhanceFigureTower : Tutorial
 		Color white = Color.white;
 		towerController.exitButton.enabled = true;
 		exitSprite.color = white;
+		towerController.riddlerShopButton.gameObject.SetActive(true);
 		characterView.modChipButton.SetEnabled(true);
 		characterView.customizeButton.SetEnabled(true);
 		characterView.leftNavButton.enabled = true;

@@ -255,6 +255,7 @@ public class Tutorial_ModChipTowerEquip : Tutorial
         Color enabledColor = Color.white;
         towerController.exitButton.enabled = true;
         exitSprite.color = enabledColor;
+        towerController.riddlerShopButton.gameObject.SetActive(true);
 
         modChipScreen.modChipSelector.uiItem.enabled = true;
 

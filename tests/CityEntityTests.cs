@@ -140,6 +140,8 @@ public class CityEntityTests : IDisposable
 		Assert.True(body.iconHolder.gameObject.activeSelf);    // the Find mission not yet taken
 		Assert.Equal("gui_citynotifiers_missionbubble", body.landmark.icon.sprite.CurrentSprite.name);
 
+		UnityEngine.Object.Destroy(body.animatorController);    // a tk2d animator without a controller still follows the zoom
+		EngineHost.Frame();
 		EngineHost.Scroll(-10f);
 		Assert.False(body.animatorTk2d.renderersEnabled || body.iconRenderer.enabled);
 		EngineHost.Tap(npc.GetComponent<tk2dUIItem>());

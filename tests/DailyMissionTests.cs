@@ -272,6 +272,17 @@ public class DailyMissionTests : IDisposable
 	}
 
 	[Fact]
+	public void NoSetupForTheRolledType_MakesNoMission_AndThePanelHidesConfirm()
+	{
+		BuildCity();
+		EngineHost.Tap(OpenPanel().cancelButton);
+		EngineHost.SetField(Resources.Load<DailyMissionConfig>("DailyMissionConfig"), "_setups", new List<DailyMissionSetup>());
+		Manager.ForceGenerateMission();
+		Assert.Null(Mission);
+		Assert.False(OpenPanel().confirmButton.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void Panel_DebugButtons_ToggleRandomMissions_AndForceANewOne()
 	{
 		BuildCity();

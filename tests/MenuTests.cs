@@ -238,8 +238,10 @@ public class MenuTests : IDisposable
 		Game();
 		Language.SwitchLanguage(language);
 		var elevator = Prefab<CharacterSelectElevator>("CharacterSelectElevator");
+		elevator.transform.position = new Vector3(3f, 0f, 0f);    // shown away from the origin: the title only moves down
 		EngineHost.Frame();
 		Assert.Equal(turkishHeader, elevator.headerTR.activeSelf);
+		Assert.Equal(0f, elevator.headerTitanText.transform.localPosition.x);
 		Assert.Equal(!turkishHeader, elevator.headerText.activeSelf && elevator.headerTitanText.activeSelf);
 		Assert.Equal(titleY, elevator.headerTitanText.transform.localPosition.y);
 		Assert.Equal(titleHeight, ((RectTransform)elevator.headerTitanText.transform).sizeDelta.y);

@@ -92,7 +92,7 @@ public class TowerAccessoryTests : IDisposable
 		EngineHost.Tap(tower.accessoriesView.equipButton);
 		EngineHost.Frame();
 		Assert.Equal(new[] { "Boomtube" }, Equipped());
-		Assert.True(tower.exitButton.enabled && tower.exitButton.GetComponent<tk2dSprite>().color == Color.white && tower.CurPage == "accessorySelect");
+		Assert.True(tower.exitButton.enabled && tower.exitButton.GetComponent<tk2dSprite>().color == Color.white && tower.riddlerShopButton.gameObject.activeSelf && tower.CurPage == "accessorySelect");
 		Assert.Equal("Your equipped accessories show up here.@-300,0", Shown());
 		EngineHost.Run(1.5f);
 		Assert.NotNull(Shown());
@@ -183,7 +183,7 @@ public class TowerAccessoryTests : IDisposable
 		Assert.Equal("Come back to enhance your figures any time.@350,90", Shown());
 		EngineHost.Tap(Vector2.zero);
 		EngineHost.Run(1f);
-		Assert.True(tower.exitButton.enabled && combine.backButton.enabled && combine.silkieButton.enabled && combine.pageController.dragEnabled && page.items[1].uiItem.enabled);
+		Assert.True(tower.exitButton.enabled && tower.riddlerShopButton.gameObject.activeSelf && combine.backButton.enabled && combine.silkieButton.enabled && combine.pageController.dragEnabled && page.items[1].uiItem.enabled);
 		Assert.True(view.leftNavButton.enabled && view.combineButton.uiItem.enabled && view.modChipButton.uiItem.enabled && view.abilities.uiItems[0].enabled && view.luckStat.uiItem.enabled);
 		Assert.Equal(1, PlayerPrefs.GetInt("TutorialStepDone_Enhance Fig Tower"));
 	}

@@ -59,7 +59,7 @@ public class TowerTests : IDisposable
 	static bool Unlocked(TitanTowerController tower)
 	{
 		CharacterView view = tower.characterView;
-		return tower.exitButton.enabled && tower.exitButton.GetComponent<tk2dSprite>().color == Color.white && view.leftNavButton.enabled && view.equipButton.enabled && view.combineButton.uiItem.enabled
+		return tower.exitButton.enabled && tower.exitButton.GetComponent<tk2dSprite>().color == Color.white && tower.riddlerShopButton.gameObject.activeSelf && view.leftNavButton.enabled && view.equipButton.enabled && view.combineButton.uiItem.enabled
 			&& view.favoriteButton.toggleButton.uiItem.enabled && view.luckStat.uiItem.enabled && view.abilities.uiItems[0].enabled && view.modChipSlot.uiItem.enabled;
 	}
 
@@ -143,7 +143,8 @@ public class TowerTests : IDisposable
 			Assert.False(city.cityCharacter.AllowInput || PauseManager.instance.isEnabled);
 			Assert.StartsWith("Tap here to go to your tower and customize", Shown());
 			EngineHost.Tap(city.titanTowerBtnObj.GetComponent<tk2dUIItem>());
-			Assert.True(city.cityCharacter.AllowInput && PauseManager.instance.isEnabled);
+			Assert.True(city.cityCharacter.AllowInput && PauseManager.instance.isEnabled && city.pinchZoomer.allowPan && city.pinchZoomer.allowDoubleClickZoomIn
+				&& city.magnifyingGlassObj.GetComponent<BoxCollider2D>().enabled);
 			EngineHost.Run(2f);
 			tower = TitanTowerController.instance;
 		}
