@@ -69,10 +69,10 @@ public class AccessoryBattleItemBoomtube : AccessoryBattleItem
 				tempCamera.gameObject.SetActive(true);
 			}
 
-			var curCharacter = targetCharacter == BattleController.instance.playerCharacter?BattleController.instance.playerBattleCamera:BattleController.instance.enemyBattleCamera;
-			tempCamera.CopyFrom(curCharacter.camera);
+			var battleCamera = targetCharacter == BattleController.instance.playerCharacter?BattleController.instance.playerBattleCamera:BattleController.instance.enemyBattleCamera;
+			tempCamera.CopyFrom(battleCamera.camera);
 			// Parenting makes the overlay camera follow the battle camera it copied.
-			tempCamera.transform.parent = curCharacter.camera.transform;
+			tempCamera.transform.parent = battleCamera.camera.transform;
 			tempCamera.cullingMask = LayerMask.GetMask("Overlay");
 			tempCamera.depth = 3f;
 
