@@ -45,8 +45,7 @@ public class Tutorial_AccessoryTowerEquip : Tutorial
             GameUI.instance.pauseButton.SetActive(false);
             PauseManager.instance.isEnabled = false;
             
-            string popUpBubblePrefabPath = "Prefabs/GUI/PopUpBubble";
-            PopUpBubble popUpBubble = ObjectPool.GetObjectFromResource<PopUpBubble>(popUpBubblePrefabPath, new Vector3());
+            PopUpBubble popUpBubble = ObjectPool.GetObjectFromResource<PopUpBubble>("Prefabs/GUI/PopUpBubble", new Vector3());
 
             popUpBubble.SetLayer(LayerMask.NameToLayer("UI"));
             Camera titanTowerBtnCamera = CameraUtility.GetCameraRenderingObject(CityController.instance.titanTowerBtnObj);
@@ -119,8 +118,7 @@ public class Tutorial_AccessoryTowerEquip : Tutorial
         Player.instance.UnequipAllAccessories();
         TowerMainMenuButton accessoriesBtn = towerController.accessoriesButton.GetComponent<TowerMainMenuButton>();
         Camera accessoriesBtnCamera = CameraUtility.GetCameraRenderingObject(accessoriesBtn.backingSprite.gameObject);
-        string popUpBubblePrefabPath2 = "Prefabs/GUI/PopUpBubble";
-        PopUpBubble popUpBubble2 = ObjectPool.GetObjectFromResource<PopUpBubble>(popUpBubblePrefabPath2, new Vector3());
+        PopUpBubble popUpBubble2 = ObjectPool.GetObjectFromResource<PopUpBubble>("Prefabs/GUI/PopUpBubble", new Vector3());
         // The layer decides which camera renders the bubble, so popupCamera2 must be looked up
         // after SetLayer.
         popUpBubble2.SetLayer(LayerMask.NameToLayer("UI4"));

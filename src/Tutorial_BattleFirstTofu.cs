@@ -45,9 +45,9 @@ public class Tutorial_BattleFirstTofu : Tutorial
 
         PopUpBubble popUpBubble = ObjectPool.GetObjectFromResource<PopUpBubble>("Prefabs/GUI/PopUpBubble", new Vector3());
         popUpBubble.SetLayer(LayerMask.NameToLayer("UI"));
-        Camera coinCamera = CameraUtility.GetCameraRenderingObject(firstPickup.gameObject);
+        Camera pickupCamera = CameraUtility.GetCameraRenderingObject(firstPickup.gameObject);
         Camera popupCamera = CameraUtility.GetCameraRenderingObject(popUpBubble.gameObject);
-        Vector3 popUpTargetPos = CameraUtility.GetWorldPositionInCamera(firstPickup.transform.position + uiOffset, coinCamera, popupCamera);
+        Vector3 popUpTargetPos = CameraUtility.GetWorldPositionInCamera(firstPickup.transform.position + uiOffset, pickupCamera, popupCamera);
         popUpBubble.Init(Language.Get("TUTORIAL_TOFU1", "TUTORIALS"), popUpTargetPos, GUICamera.instance.camera, PopUpBubble.BubbleType.UpsideDown, true);
 
         for (int i = 0; i < len; i++)

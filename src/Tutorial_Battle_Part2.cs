@@ -16,7 +16,7 @@ public class Tutorial_Battle_Part2 : Tutorial
 		battleController = BattleController.instance;
 		battleController.pauseScreen.showHomeButton = false;
 
-		// Wait until battle is running (contranding is finished).
+		// Wait until battle is running (the intro is finished).
 		yield return new WaitUntil(() => battleController.isBattleRunning);
 
 		battleController.CharacterSwappedOut += HandleCharacterSwappedOut;

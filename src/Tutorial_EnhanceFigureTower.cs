@@ -38,11 +38,11 @@ public class Tutorial_EnhanceFigureTower : Tutorial
 		{
 			// The city counts as idle only with no title screen, dialogue, mission scroller, pause
 			// screen, cinema bars or reward display, and with the city character accepting input.
-			bool isOutsideCity = CityController.instance != null && !TitleScreenController.instance.titleScreenActive && (DialogueTree.instance == null || !DialogueTree.instance.gameObject.activeInHierarchy) && 
+			bool isCityIdle = CityController.instance != null && !TitleScreenController.instance.titleScreenActive && (DialogueTree.instance == null || !DialogueTree.instance.gameObject.activeInHierarchy) && 
 					!CityController.instance.communicator.MissionScrollerActive() && !CityController.instance.pauseScreen.gameObject.activeSelf && !GameUI.instance.showingCinemaBars && !CityReward.instance.showingRewards && CityController.instance.cityCharacter.AllowInput;
 			// Playable from an idle city or while the tower is already loaded, but only once
 			// HasCharacterAtLevel(5) holds, since the enhance step picks such a figure.
-			return (isOutsideCity || TitanTowerController.instance != null) && Player.instance.HasCharacterAtLevel(5);
+			return (isCityIdle || TitanTowerController.instance != null) && Player.instance.HasCharacterAtLevel(5);
 		}
 	}
 
