@@ -56,7 +56,7 @@ public static class ObjectPool
 				Debug.LogError("ObjectPool: no prefab at Resources path " + resourcePath);
 				return null;
 			}
-			obj = (GameObject)Object.Instantiate(prefab, position, prefab.transform.rotation);
+			obj = Object.Instantiate(prefab, position, prefab.transform.rotation);
 			obj.name = prefab.name;
 			resourcePaths[obj] = resourcePath;
 		}
