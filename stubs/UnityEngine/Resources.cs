@@ -52,7 +52,7 @@ namespace UnityEngine
 		}
 	}
 
-	// Reads the JSON formats of Resources/ (see the team notes): {"type", "name", "fields"} assets and {"name", "components", "children"...} prefabs.
+	// Reads the JSON formats of Resources/: {"type", "name", "fields"} assets and {"name", "components", "children"...} prefabs.
 	internal sealed class AssetReader
 	{
 		readonly string path;

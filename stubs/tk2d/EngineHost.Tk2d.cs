@@ -13,7 +13,7 @@ namespace UnityEngine
 			Action raise = null;
 			raise = () => { FrameInput -= raise; item.Tapped(); };
 			FrameInput += raise;
-			Tap((Vector2)ItemScreenPoint(item));
+			Tap(ItemScreenPoint(item));
 		}
 
 		static tk2dUIItem pressed;
