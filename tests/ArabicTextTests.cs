@@ -2,7 +2,7 @@ using ArabicSupport;
 using UnityEngine;
 using Xunit;
 
-// Issue 2: the Arabic text components, and the rules of the Arabic fixer they rest on.
+// The Arabic text components, and the rules of the Arabic fixer they rest on.
 public class ArabicTextTests
 {
 	// "بِسلامٍ 15": beh+kasra, seen, lam+alef, meem+kasratan, space, 1, 5.

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 10: the battle and the four battle tutorials.
+// The battle and the four battle tutorials.
 public class BattleTests : IDisposable
 {
 	public void Dispose() { Assert.Empty(EngineHost.Exceptions); }

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using S = CityEntityState;
 
-// Issue 3, jobs 1-4: city entity states and their conditions, the NPC on the map, its news flash,
+// City entity states and their conditions, the NPC on the map, its news flash,
 // and the path node overrides; then the rules they rest on.
 public class CityEntityTests : IDisposable
 {
@@ -77,7 +77,7 @@ public class CityEntityTests : IDisposable
 		Assert.True(done());
 	}
 
-	// The states of job 1, one condition group each: the last valid one is applied.
+	// One state for each condition group: the last valid one is applied.
 	static T[] EveryConditionGroup<T>() where T : S
 	{
 		var raven = CityCharacterType.Raven | CityCharacterType.Cyborg;
@@ -98,7 +98,7 @@ public class CityEntityTests : IDisposable
 	}
 
 	[Fact]
-	public void Job1_EntitiesApplyTheLastValidStateAndFollowEveryConditionGroup()
+	public void EntitiesApplyTheLastValidStateAndFollowEveryConditionGroup()
 	{
 		EngineHost.Reset();
 		SaveUtility.SetString("Player", "{\"completedTournaments\":[\"Cup\"]}");
@@ -126,7 +126,7 @@ public class CityEntityTests : IDisposable
 	}
 
 	[Fact]
-	public void Job2_NpcShowsItsBodyTakesTapsOpensItsConversationAndFollowsZoomAndHiding()
+	public void NpcShowsItsBodyTakesTapsOpensItsConversationAndFollowsZoomAndHiding()
 	{
 		EngineHost.Reset();
 		BuildCity();
@@ -174,7 +174,7 @@ public class CityEntityTests : IDisposable
 	}
 
 	[Fact]
-	public void Job3_NewsFlashForTheNpcsShopShowsItsIconAndCountdownUntilItEnds()
+	public void NewsFlashForTheNpcsShopShowsItsIconAndCountdownUntilItEnds()
 	{
 		EngineHost.Reset();
 		BuildCity();
@@ -196,7 +196,7 @@ public class CityEntityTests : IDisposable
 	}
 
 	[Fact]
-	public void Job4_PathNodeStateOverridesTheNodeAndTheNullStateRestoresIt()
+	public void PathNodeStateOverridesTheNodeAndTheNullStateRestoresIt()
 	{
 		EngineHost.Reset();
 		BuildCity();
@@ -223,7 +223,7 @@ public class CityEntityTests : IDisposable
 		Assert.Equal((true, false, other, false, "Tower", null, "door"), (node.isActive, node.teleportToNode, node.teleportNode, node.loadScene, node.loadSceneName, node.startAtNodeNamed, node.triggerName));
 	}
 
-	// Rules the jobs rest on.
+	// Rules the tests above rest on.
 
 	[Theory]
 	[InlineData(Comparison.EqualTo, 3, true)]

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 4: the mailbox (glint, empty mail, delivery, payment) and the quest items of Find missions,
+// The mailbox (glint, empty mail, delivery, payment) and the quest items of Find missions,
 // in the city as the program builds it; then the rules they rest on.
 public class CityMissionTests : IDisposable
 {

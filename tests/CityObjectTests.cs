@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 3, jobs 5-8: the building, the automatic gate, the balloon and the spawn groups, each
+// The building, the automatic gate, the balloon and the spawn groups, each
 // placed as a scene would place it.
 public class CityObjectTests : IDisposable
 {

@@ -5,7 +5,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-// Issue 5: the daily mission generator, its expiry, the panel and the language change, in a city
+// The daily mission generator, its expiry, the panel and the language change, in a city
 // built as the start builds it (GameManager.Start calls DailyMissionManager.Init).
 public class DailyMissionTests : IDisposable
 {

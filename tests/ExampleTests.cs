@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
 
-// Issue 14: the jobs from the program's start: the example, run as its own process on typed commands.
+// The example program, run as its own process on typed commands from its start.
 public class ExampleTests
 {
 	// Runs the example on the commands, from the README's example save (with these tutorial steps done) or as a

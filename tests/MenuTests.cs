@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 6: the achievement screen and the character select elevator, from their shipped prefabs.
+// The achievement screen and the character select elevator, from their shipped prefabs.
 public class MenuTests : IDisposable
 {
 	public void Dispose() { Assert.Empty(EngineHost.Exceptions); }

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 11: the pre-battle screen, the battle's accessory button, item and drone, the accessory tutorials.
+// The pre-battle screen, the battle's accessory button, item and drone, the accessory tutorials.
 public class PreBattleTests : IDisposable
 {
 	public void Dispose() { Assert.Empty(EngineHost.Exceptions); }
@@ -70,7 +70,7 @@ public class PreBattleTests : IDisposable
 	static Vector3 Corner(tk2dBaseSprite s) { return s.transform.position + s.GetBounds().max; }
 
 	[Theory, InlineData(false), InlineData(true)]
-	public void Job1_PreBattleEquip_LocksUntilTheFirstAccessoryIsPicked_TheBarStaysUntilAPickUntilGo(bool fourStep)
+	public void PreBattleEquip_LocksUntilTheFirstAccessoryIsPicked_TheBarStaysUntilAPickUntilGo(bool fourStep)
 	{
 		PreBattleController pre = PreBattle(fourStep, PreBattleStep);
 		AccessorySelectorBar bar = pre.accessorySelectorBar;
@@ -110,7 +110,7 @@ public class PreBattleTests : IDisposable
 	}
 
 	[Theory, InlineData(false), InlineData(true)]
-	public void Job2_BattleUsage_HoldsTheBattle_ShowsOnceTheButtonHasEntered_ATapAfterTheIntroResumes(bool fourStep)
+	public void BattleUsage_HoldsTheBattle_ShowsOnceTheButtonHasEntered_ATapAfterTheIntroResumes(bool fourStep)
 	{
 		BattleController b = Battle(PreBattle(fourStep, ChargeStep), 0);
 		AccessoryBattleButton button = b.playerAccessoryButton;
@@ -133,7 +133,7 @@ public class PreBattleTests : IDisposable
 	}
 
 	[Theory, InlineData(false), InlineData(true)]
-	public void Job3_Battle100Percent_OnceFullHoldsTheBattle_ATapOnTheButtonFiresTheAccessoryOnce(bool fourStep)
+	public void Battle100Percent_OnceFullHoldsTheBattle_ATapOnTheButtonFiresTheAccessoryOnce(bool fourStep)
 	{
 		BattleController b = Battle(PreBattle(fourStep, FullStep), 0);
 		AccessoryBattleButton button = b.playerAccessoryButton;
@@ -152,7 +152,7 @@ public class PreBattleTests : IDisposable
 
 	// SmokeBomb has no battle item: used at 100 % (the tutorial holding the battle), it leaves the battle running.
 	[Fact]
-	public void Job3_AnAccessoryWithoutABattleItem_UsedWhenFull_LeavesTheBattleRunning()
+	public void AnAccessoryWithoutABattleItem_UsedWhenFull_LeavesTheBattleRunning()
 	{
 		BattleController b = Battle(PreBattle(401, false, new[] { FullStep }), 0);
 		AccessoryBattleButton button = b.playerAccessoryButton;
@@ -166,7 +166,7 @@ public class PreBattleTests : IDisposable
 	}
 
 	[Theory, InlineData(0), InlineData(1)]
-	public void Job4_Boomtube_TickEffectOnTheOverlayThroughACameraFollowingTheTargetsSide_GoneAfterItsTick_DroneLeaves(int index)
+	public void Boomtube_TickEffectOnTheOverlayThroughACameraFollowingTheTargetsSide_GoneAfterItsTick_DroneLeaves(int index)
 	{
 		BattleController b = Battle(PreBattle(), index);
 		Until(() => b.playerAccessoryButton.currentFillAmount >= 1f, 12f);
@@ -203,7 +203,7 @@ public class PreBattleTests : IDisposable
 
 	// Pooled with its battle, the item follows a later battle's waiting too.
 	[Fact]
-	public void Job4_Boomtube_InALaterBattle_HidesItsCameraWhileThatBattleWaits()
+	public void Boomtube_InALaterBattle_HidesItsCameraWhileThatBattleWaits()
 	{
 		PreBattle();
 		for (int i = 0; i < 2; i++)
@@ -223,7 +223,7 @@ public class PreBattleTests : IDisposable
 	}
 
 	[Fact]
-	public void Job5_PreBattle_TheBarListsTheEquipped_APickChoosesOne_GoStartsTheBattleWithItAndTheParty()
+	public void PreBattle_TheBarListsTheEquipped_APickChoosesOne_GoStartsTheBattleWithItAndTheParty()
 	{
 		PreBattleController pre = PreBattle();
 		AccessorySelectorBar bar = pre.accessorySelectorBar;

@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Issue 9: the tower's accessory and combine screens and their tutorials.
+// The tower's accessory and combine screens and their tutorials.
 public class TowerAccessoryTests : IDisposable
 {
 	public void Dispose() { Assert.Empty(EngineHost.Exceptions); }
@@ -13,7 +13,7 @@ public class TowerAccessoryTests : IDisposable
 	static readonly string[] Steps = { "Enhance Figure City Step", "Equip New ModChip", "Mod Chip Tower Equip", "Customize Abilities", "Accessory Tower Equip", "Enhance Fig Tower",
 		"Accessory PreBattle Equip and Usage", "Accessory Battle How to Charge", "Accessory Battle Use At 100%" };
 
-	// The save (three accessories, Smoke Bomb on; the figures), the other steps done, the city of issue 7's tests or the
+	// The save (three accessories, Smoke Bomb on; the figures), the other steps done, the city of the tutorial tests or the
 	// tower past its intro; the tutorial manager when a tutorial plays (fourStep: just Tutorial_AccessoryEquip).
 	static TitanTowerController Start(string figures, string tutorial = null, bool city = false, bool fourStep = false)
 	{

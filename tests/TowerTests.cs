@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 8: the tower's top menu, the character view, mod chips and ability customization.
+// The tower's top menu, the character view, mod chips and ability customization.
 public class TowerTests : IDisposable
 {
 	public void Dispose() { Assert.Empty(EngineHost.Exceptions); }
@@ -136,7 +136,7 @@ public class TowerTests : IDisposable
 			PlayerPrefs.SetString("Player", "{\"characters\":[{\"_uid\":0,\"_level\":9}," + Cyborg10 + "]}");
 			foreach (string step in new[] { "Equip New ModChip", "Enhance Figure City Step", "Mod Chip Tower Equip" })
 				PlayerPrefs.SetInt("TutorialStepDone_" + step, 1);
-			// The city of the tutorial tests (issue 7), whose tower button loads the tower.
+			// The city of the tutorial tests, whose tower button loads the tower.
 			CityController city = (CityController)typeof(TutorialTests).GetMethod("BuildCity", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { true });
 			EngineHost.RegisterScene("TitanTower", () => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Tower/TitanTower")));
 			EngineHost.Run(1f);

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Issue 7: the tutorial framework and its start, the two city tutorials; then the rules they rest on.
+// The tutorial framework and its start, the two city tutorials; then the rules they rest on.
 public class TutorialTests : IDisposable
 {
 	public void Dispose() { Assert.Empty(EngineHost.Exceptions); }
@@ -57,7 +57,7 @@ public class TutorialTests : IDisposable
 	}
 
 	[Fact]
-	public void Job1_TheStartPlaysATutorialOnceValidNeverAgainAndTheCityFollowsItsStep()
+	public void TheStartPlaysATutorialOnceValidNeverAgainAndTheCityFollowsItsStep()
 	{
 		EngineHost.Reset();
 		var city = BuildCity(titleClosed: false);
@@ -94,7 +94,7 @@ public class TutorialTests : IDisposable
 	}
 
 	[Fact]
-	public void Job2_EnhanceFigureCityLocksTheCityPointsAtTheTowerAndOpensIt()
+	public void EnhanceFigureCityLocksTheCityPointsAtTheTowerAndOpensIt()
 	{
 		EngineHost.Reset();
 		var city = BuildCity(titleClosed: false);
@@ -130,7 +130,7 @@ public class TutorialTests : IDisposable
 	}
 
 	[Fact]
-	public void Job3_ModChipCityEquipLeadsToTheTowerWithALevel5FigureElseToLevellingUp()
+	public void ModChipCityEquipLeadsToTheTowerWithALevel5FigureElseToLevellingUp()
 	{
 		foreach (bool level5 in new[] { true, false })
 		{
