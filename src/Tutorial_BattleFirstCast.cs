@@ -26,10 +26,10 @@ public class Tutorial_BattleFirstCast : Tutorial
             actionMeter = meter;
             abilityButton = btn;
         };
-        (BattleController.instance.playerActionMeter).CastStartedAbility += handleCastStarted;
+        BattleController.instance.playerActionMeter.CastStartedAbility += handleCastStarted;
         yield return new WaitUntil(() => { return continueSequence; });
-        (BattleController.instance.playerActionMeter).CastStartedAbility -= handleCastStarted;
-        PlayerAI enemyAI = (BattleController.instance.enemyActionMeter).GetComponent<PlayerAI>();
+        BattleController.instance.playerActionMeter.CastStartedAbility -= handleCastStarted;
+        PlayerAI enemyAI = BattleController.instance.enemyActionMeter.GetComponent<PlayerAI>();
         // The enemy stays idle until the player's cast has been used.
         enemyAI.isEnabled = false;
 

@@ -22,11 +22,11 @@ public class Tutorial_BattleFirstChannel : Tutorial
             continueSequence = true;
             casterCharacter = character;
         };
-        (BattleController.instance.playerActionMeter).ChannelStarted += handleChannelStarted;
+        BattleController.instance.playerActionMeter.ChannelStarted += handleChannelStarted;
         yield return new WaitUntil(() => { return continueSequence; });
-        (BattleController.instance.playerActionMeter).ChannelStarted -= handleChannelStarted;
+        BattleController.instance.playerActionMeter.ChannelStarted -= handleChannelStarted;
 
-        PlayerAI enemyAI = (BattleController.instance.enemyActionMeter).GetComponent<PlayerAI>();
+        PlayerAI enemyAI = BattleController.instance.enemyActionMeter.GetComponent<PlayerAI>();
         enemyAI.isEnabled = false;
 
         // This uses scaled time, so the channel runs for 1 s before being frozen.

@@ -97,7 +97,7 @@ public class Tutorial_EnhanceFigureTower : Tutorial
 			while (!continueSequence) yield return null;
 			// Unsubscribed at once so later tower button clicks no longer touch this coroutine's
 			// state.
-			towerBtnUIItem.OnClick -= continueSequenceAction;;
+			towerBtnUIItem.OnClick -= continueSequenceAction;
 
 			popUpBubble.OutroBubble();
 

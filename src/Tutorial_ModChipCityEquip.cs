@@ -84,7 +84,7 @@ public class Tutorial_ModChipCityEquip : Tutorial
 			while (!continueSequence) yield return null;
 			// Unsubscribed at once so later tower button clicks no longer touch this coroutine's
 			// state.
-			towerBtnUIItem.OnClick -= continueSequenceAction;;
+			towerBtnUIItem.OnClick -= continueSequenceAction;
 
 			popUpBubble.OutroBubble();
 		}
